@@ -1,0 +1,944 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Xml;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace MiteTo
+{
+    /// <summary>
+    /// clsSqlHelper
+    /// </summary>
+    public class clsSqlConn
+    {
+        /// <summary>
+        /// sql连接字符串 
+        /// </summary>
+        public static string SqlStr;
+
+        //<summary>
+        //执行多条SQL语句，实现数据库事务。
+        //</summary>
+        //<param name="SQLStringList">多条SQL语句</param>		
+        public static int ExecuteSqlTran(List<string> SQLStringList)
+        {
+            int iReturn = 0;
+            // SqlStr must be assigned before this or any other method in the class is called. Each
+            // call opens and disposes its own connection. Failures to open or to begin the
+            // transaction happen before the try block and propagate.
+            using (SqlConnection conn = new SqlConnection(SqlStr))
+            {
+                conn.Open();
+                SqlCommand cmd = new SqlCommand();
+                cmd.Connection = conn;
+                SqlTransaction tx = conn.BeginTransaction();
+                cmd.Transaction = tx;
+                try
+                {
+                    int count = 0;
+                    for (int n = 0; n < SQLStringList.Count; n++)
+                    {
+                        string strsql = SQLStringList[n];
+                        // Entries whose trimmed text is one character or shorter are not sent. A
+                        // null entry throws here and rolls back the whole batch.
+                        if (strsql.Trim().Length > 1)
+                        {
+                            cmd.CommandText = strsql;
+                            count += cmd.ExecuteNonQuery();
+                        }
+                    }
+                    tx.Commit();
+                    // The result is the number of entries in the list, not rows affected, and it
+                    // counts entries skipped as blank. A list of three statements with one blank
+                    // one commits two and returns 3.
+                    iReturn = SQLStringList.Count;
+                }
+                catch (Exception ex)
+                {
+                    // A failing statement undoes every earlier one in the list, and the method
+                    // returns 0 instead of rethrowing.
+                    tx.Rollback();
+
+                    clsJavaScript.Show(ex.Message);
+
+                    iReturn = 0;
+                }
+            }
+            return iReturn;
+
+        }
+
+        /// <summary>
+        /// Errors go to clsJavaScript.Show and are not rethrown, so the caller cannot tell whether
+        /// the statement ran.
+        /// </summary>
+        public static void SQLNotReturn(string SQLStr)
+        {
+            using (SqlConnection conn = new SqlConnection(SqlStr))
+            {
+                using (SqlCommand cmd = new SqlCommand(SQLStr, conn))
+                {
+                    try
+                    {
+                        conn.Open();
+                        cmd.ExecuteNonQuery();
+                    }
+                    catch (Exception ex)
+                    {
+                        clsJavaScript.Show(ex.Message);
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// sql软分页
+        /// </summary>
+        /// <param name="strSql">数据库查询语句</param>
+        /// <param name="intPageValue">每页记录数</param>
+        /// <param name="intCoding">当前页码</param>
+        /// <param name="arrField">设置Datatable中用到的字段名称</param>
+        /// <param name="bitDataTable">未使用</param> 
+        public static DataTable sqlPaging(string strSql, int intPageValue, int Coding, string[] arrField, bool bitDataTable)
+        {
+            DataTable dtbTemp = new DataTable();
+            using (SqlConnection conn = new SqlConnection(SqlStr))
+            {
+                try
+                {
+                    conn.Open();
+                    SqlCommand scmPaging = new SqlCommand(strSql, conn);
+                    SqlDataReader sdrPaging = scmPaging.ExecuteReader();
+                    int intCount = arrField.Length; //字段数
+                    dtbTemp = new DataTable("sqlPaging");
+                    DataColumn drcAdd = new DataColumn();
+                    for (int i = 0; i < intCount; i++)
+                    {
+                        drcAdd = dtbTemp.Columns.Add(arrField[i], Type.GetType("System.String"));
+                    }
+                    // A page size or page number of zero is treated as 1.
+                    if (intPageValue == 0)
+                    {
+                        intPageValue = 1;
+                    }
+                    if (Coding == 0)
+                    {
+                        Coding = 1;
+                    }
+                    string[,] retu = new string[intPageValue, intCount];   //总数据
+                    if (Coding != 1)
+                    {
+                        // Rows before the requested page are skipped by reading them off the
+                        // reader. Page 3 with 10 rows per page skips 20 rows and returns rows 21
+                        // to 30. A page past the end returns the columns with no rows.
+                        for (int i = 0; i < (Coding - 1) * intPageValue; i++)
+                        {
+                            sdrPaging.Read();
+                        }
+                    }
+                    for (int i = 0; i < intPageValue; i++)
+                    {
+                        if (sdrPaging.Read() == true)
+                        {
+
+                            DataRow drrAdd = dtbTemp.NewRow();  //新行
+                            // Every column is typed string, and Convert.ToString turns DBNull into
+                            // an empty string. Each name in arrField must be a column of the query
+                            // result; otherwise the reader throws and the rows built so far are
+                            // returned.
+                            for (int j = 0; j < intCount; j++)
+                            {
+                                //循环添加各字段数据     
+                                drrAdd[arrField[j]] = System.Convert.ToString(sdrPaging[arrField[j]]);
+                            }
+                            dtbTemp.Rows.Add(drrAdd);
+                        }
+                        else
+                        {
+                            break;
+                        }
+                    }
+                    conn.Close();
+                }
+                catch (Exception ex)
+                {
+                    clsJavaScript.Show(ex.Message);
+                }
+                // On any error the table is returned as far as it was filled, possibly with
+                // columns and no rows.
+                return dtbTemp;
+            }
+        }
+
+        /// <summary>
+        /// 返回sql查询命令的DataSet,若不成功则返回空的DataSet。
+        /// </summary>
+        /// <param name="SQLStr">SQL语句</param>
+        public static DataSet SQLReturnDataSet(string SQLStr, string TableName)
+        {
+            // On failure the data set is returned as far as Fill got, usually empty.
+            using (SqlConnection conn = new SqlConnection(SqlStr))
+            {
+                DataSet ds = new DataSet();
+                try
+                {
+                    conn.Open();
+
+                    SqlDataAdapter da = new SqlDataAdapter(SQLStr, conn);
+                    da.Fill(ds, TableName);
+
+                }
+                catch (Exception ex)
+                {
+                    clsJavaScript.Show(ex.Message);
+                }
+                return ds;
+            }
+        }
+
+        public static DataSet Query(string SQLString, params SqlParameter[] cmdParms)
+        {
+            using (SqlConnection connection = new SqlConnection(SqlStr))
+            {
+                SqlCommand cmd = new SqlCommand();
+
+                // PrepareCommand opens the connection, and failures there happen outside the try
+                // block and reach the caller.
+                PrepareCommand(cmd, connection, null, SQLString, cmdParms);
+                using (SqlDataAdapter da = new SqlDataAdapter(cmd))
+                {
+                    DataSet ds = new DataSet();
+                    try
+                    {
+                        da.Fill(ds, "ds");
+                        // Clearing detaches the parameters so the same SqlParameter objects can be
+                        // added to another command, since a SqlParameter may belong to only one
+                        // collection at a time. When Fill throws, this line is skipped.
+                        cmd.Parameters.Clear();
+                    }
+                    catch (Exception ex)
+                    {
+                        clsJavaScript.Show(ex.Message);
+                    }
+                    return ds;
+                }
+            }
+        }
+
+        private static void PrepareCommand(SqlCommand cmd, SqlConnection conn, SqlTransaction trans, string cmdText, SqlParameter[] cmdParms)
+        {
+            if (conn.State != ConnectionState.Open)
+                conn.Open();
+            cmd.Connection = conn;
+            cmd.CommandText = cmdText;
+
+            if (trans != null)
+                cmd.Transaction = trans;
+
+            cmd.CommandType = CommandType.Text;
+
+            if (cmdParms != null)
+            {
+
+
+                foreach (SqlParameter parameter in cmdParms)
+                {
+                    if ((parameter.Direction == ParameterDirection.InputOutput || parameter.Direction == ParameterDirection.Input) &&
+                        (parameter.Value == null))
+                    {
+                        // A null Value makes SqlClient send no value at all, so input parameters
+                        // are given DBNull.Value to pass SQL NULL instead.
+                        parameter.Value = DBNull.Value;
+                    }
+                    cmd.Parameters.Add(parameter);
+                }
+            }
+        }
+
+        public static void RunProcedure(string storedProcName, IDataParameter[] parameters)
+        {
+            // Exceptions reach the caller, and no result set is handed back.
+            using (SqlConnection connection = new SqlConnection(SqlStr))
+            {
+                connection.Open();
+                SqlDataReader returnReader;
+                SqlCommand command = BuildQueryCommand(connection, storedProcName, parameters);
+                command.CommandType = CommandType.StoredProcedure;
+                returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+        }
+
+
+        /// <summary>
+        /// 执行存储过程，返回DataSet
+        /// </summary>
+        /// <param name="storedProcName">存储过程名</param>
+        /// <param name="parameters">存储过程参数</param>
+        /// <param name="tableName">DataSet中的表名</param>
+        /// <returns>DataSet</returns>
+        public static DataSet RunProcedure(string storedProcName, IDataParameter[] parameters, string tableName)
+        {
+            // Exceptions from this overload and the next reach the caller, unlike in the
+            // text-query helpers above.
+            using (SqlConnection connection = new SqlConnection(SqlStr))
+            {
+                DataSet dataSet = new DataSet();
+                connection.Open();
+                SqlDataAdapter sqlDA = new SqlDataAdapter();
+                sqlDA.SelectCommand = BuildQueryCommand(connection, storedProcName, parameters);
+                sqlDA.Fill(dataSet, tableName);
+                connection.Close();
+                return dataSet;
+            }
+        }
+        /// <summary>
+        /// 调用一个带参数（表名，字段名，Where条件，排序字段，每页记录数，当前页数）存储过程
+        /// </summary>
+        /// <param name="storedProcName"></param>
+        /// <param name="parameters"></param>
+        /// <param name="tableName"></param>
+        /// <returns></returns>
+        public static DataSet RunProcedure(string storedProcName, IDataParameter[] parameters, string tableName, int Times)
+        {
+            using (SqlConnection connection = new SqlConnection(SqlStr))
+            {
+                DataSet dataSet = new DataSet();
+                connection.Open();
+                SqlDataAdapter sqlDA = new SqlDataAdapter();
+                sqlDA.SelectCommand = BuildQueryCommand(connection, storedProcName, parameters);
+                // CommandTimeout is in seconds. A value of 0 means no limit, and a negative value
+                // throws ArgumentException.
+                sqlDA.SelectCommand.CommandTimeout = Times;
+                sqlDA.Fill(dataSet, tableName);
+                connection.Close();
+                return dataSet;
+            }
+        }
+
+
+        /// <summary>
+        /// 构建 SqlCommand 对象(用来返回一个结果集，而不是一个整数值)
+        /// </summary>
+        /// <param name="connection">数据库连接</param>
+        /// <param name="storedProcName">存储过程名</param>
+        /// <param name="parameters">存储过程参数</param>
+        /// <returns>SqlCommand</returns>
+
+        private static SqlCommand BuildQueryCommand(SqlConnection connection, string storedProcName, IDataParameter[] parameters)
+        {
+            SqlCommand command = new SqlCommand(storedProcName, connection);
+            command.CommandType = CommandType.StoredProcedure;
+            foreach (SqlParameter parameter in parameters)
+            {
+                if (parameter != null)
+                {
+                    if ((parameter.Direction == ParameterDirection.InputOutput || parameter.Direction == ParameterDirection.Input) &&
+                        (parameter.Value == null))
+                    {
+                        // The same null-to-DBNull rule applies as in PrepareCommand. Null entries
+                        // in the array are skipped, but a null array throws, and an element that
+                        // is not a SqlParameter throws InvalidCastException.
+                        parameter.Value = DBNull.Value;
+                    }
+                    command.Parameters.Add(parameter);
+                }
+            }
+            return command;
+        }
+    }
+
+    /// <summary>
+    /// 负责将XML文件转化为数据集.
+    /// </summary>
+    public class clsXml
+    {
+
+
+        /// <summary>
+        /// 由XML得到数据集
+        /// </summary>
+        /// <param name="xmlData">XML 文件</param>
+        /// <returns>返回数据集</returns>
+        public static DataSet XMLToDataSet(string xmlData)
+        {
+            DataSet xmlDS = new DataSet();
+            StringReader stream = null;
+            XmlTextReader reader = null;
+            try
+            {
+                stream = new StringReader(xmlData);
+                reader = new XmlTextReader(stream);
+                // With no resolver, DTD references and external entities in the text are not
+                // fetched from disk or network.
+                reader.XmlResolver = null;
+                xmlDS.ReadXml(reader);
+                reader.Close();
+            }
+            catch (Exception ex)
+            {
+                clsJavaScript.Show(ex.Message);
+
+            }
+            // On a parse error the data set is returned empty or with the tables read before the
+            // failure.
+            return xmlDS;
+        }
+
+        /// <summary>
+        /// 由XML文件路径返回数据集
+        /// </summary>
+        /// <param name="xmlFile">XML文件路径</param>
+        /// <returns>返回数据集</returns>
+        public static DataSet XMLFileToDataSet(string xmlFile)
+        {
+            StringReader stream = null;
+            XmlTextReader reader = null;
+            DataSet xmlDS = new DataSet();
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.XmlResolver = null;
+                doc.Load(xmlFile);
+                // Both the document load and this second read run with a null resolver, so neither
+                // fetches external entities.
+                stream = new StringReader(doc.InnerXml);
+                reader = new XmlTextReader(stream);
+                reader.XmlResolver = null;
+                xmlDS.ReadXml(reader);
+                reader.Close();
+            }
+            catch (Exception ex)
+            {
+                clsJavaScript.Show(ex.Message);
+
+            }
+            return xmlDS;
+        }
+
+        /// <summary>
+        /// 返回数据集 xml 文本
+        /// </summary>
+        /// <param name="xmlDS">数据集</param>
+        /// <returns>返回 xml 文本</returns>
+        public static string DataSetToXML(DataSet xmlDS)
+        {
+            string xmlData = null;
+            try
+            {
+                xmlData = xmlDS.GetXml();
+            }
+            catch (Exception ex)
+            {
+                clsJavaScript.Show(ex.Message);
+            }
+
+            // The result is null when GetXml throws. GetXml writes data only, without schema, so
+            // column types are not kept in the text.
+            return xmlData;
+        }
+
+        /// <summary>
+        /// 数据集保存成xml文件 
+        /// </summary>
+        /// <param name="xmlDS">数据集</param>
+        /// <param name="xmlFile">xml文件的物理路径</param>        
+        public static void ConvertDataSetToXMLFile(DataSet xmlDS, string xmlFile)
+        {
+            try
+            {
+                // GetXml returns no XML declaration, so one naming utf-8 is prepended to match the
+                // encoding passed to newsFile.
+                string strBlinder = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
+
+                strBlinder += xmlDS.GetXml();
+                clsFileOperations.newsFile(xmlFile, strBlinder, "utf-8");
+
+            }
+            catch (Exception ex)
+            {
+                clsJavaScript.Show(ex.Message);
+
+            }
+        }
+    }
+
+    /// <summary>
+    /// 通过正则对象进行过滤
+    /// </summary>
+    public class clsSift
+    {
+        /// <summary>
+        /// 过滤HTML中属性名为脚本的，HTML标签内省略号可以为任意符合标签要求的字符
+        /// </summary>
+        /// <param name="strString">待过滤的HTML字串</param>
+        /// <returns>返回过滤后的HTML字串</returns>
+        /// <remarks>
+        /// 此方法作用方式为标记替换
+        /// </remarks>
+        public static string siftHtml(string strString)
+        {
+
+            string strContent = strString;
+            // Each piece after the first begins with a tag. The first piece is the text before the
+            // first '<' and is copied as is.
+            string[] strTempArray = strContent.Split('<');//以<为分隔符分隔字符串
+            string strReturn = "";
+            strReturn += strTempArray[0];
+            for (int i = 0; i < strTempArray.Length; i++)
+            {
+                if (i < strTempArray.Length - 1)
+                {
+                    string strTemp = strTempArray[i];
+                    string[] strArrayTemp = strTemp.Split('>');//以>为分隔符分隔字符串
+                    if (strArrayTemp.Length > 1)
+                    {
+                        for (int j = 0; j < strArrayTemp.Length; j++)
+                        {
+                            if (j == 0) strReturn += "<";
+                            string[] strArrayTemp1 = strArrayTemp[j].Split(' ');//以' '为分隔符分隔字符串（包含属性名称的字符串）
+                            if (j < strArrayTemp.Length - 1)
+                            {
+                                for (int k = 0; k < strArrayTemp1.Length; k++)
+                                {
+                                    if (k == 0)
+                                    {
+                                        if (strArrayTemp1.Length == 1)
+                                            strReturn += strArrayTemp1[k].ToUpper();
+                                        else strReturn += strArrayTemp1[k].ToUpper() + " ";
+                                    }
+                                    else
+                                    {
+                                        if (k < strArrayTemp1.Length - 1)
+                                            strReturn = strReturn + strArrayTemp1[k] + " ";
+                                        else strReturn += strArrayTemp1[k];
+
+                                    }
+
+                                }
+                                strReturn += ">";
+                                if (j > 0)
+                                    strReturn = strReturn + strArrayTemp[j] + ">";
+                            }
+                            else
+                            {
+                                for (int k = 0; k < strArrayTemp1.Length; k++)
+                                {
+                                    if (k == 0)
+                                    {
+                                        if (strArrayTemp1.Length == 1)
+                                            strReturn += strArrayTemp1[k].ToUpper();
+                                        else
+                                            strReturn = strReturn + strArrayTemp1[k].ToUpper() + " ";
+                                    }
+                                    else
+                                    {
+                                        if (k < strArrayTemp1.Length - 1)
+                                            strReturn = strReturn + strArrayTemp1[k] + " ";
+                                        else strReturn += strArrayTemp1[k];
+
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                else strReturn = strReturn + "<" + strTempArray[i];
+
+            }
+            return strReturn;
+        }
+
+        /// <summary>
+        /// 过滤页面中的Script代码[字符截取]
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftScript(string strstring)
+        {
+            string strReturn = "";
+
+            string strContent = strstring;
+
+            // The pattern includes the trailing space, so only opening tags followed by a space
+            // are matched, case-insensitively. "a<script src=x></script>b" becomes "ab".
+            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<SCRIPT ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (strTempArray.Length > 1)
+            {
+                for (int i = 0; i < strTempArray.Length; i++)
+                {
+
+                    // Within each piece, text up to the first closing tag is dropped and the rest
+                    // is kept. A piece with no closing tag, such as the text before the first
+                    // script, is kept whole.
+                    string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], "</SCRIPT>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (strTemp.Length > 1)
+                    {
+                        for (int j = 0; j < strTemp.Length; j++)
+                        {
+                            if (j != 0)
+                                strReturn += strTemp[j];
+                        }
+                    }
+                    else
+                        strReturn += strTempArray[i];
+                }
+                return strReturn;
+            }
+            else return strContent;
+
+
+
+
+        }
+
+        /// <summary>
+        /// 过滤页面中的Table
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftTable(string strstring)
+        {
+            // The whole input is lower-cased, so the returned text is lower case throughout, not
+            // only in the removed tags.
+            string strReturn = "";//返回值
+            //过滤Table
+            string strContent = strstring.ToLower().Replace("</table>", "");
+            strReturn = strContent;
+            // Each opening tag is cut from '<table' through the next '>', attributes included.
+            // Closing tags were already removed by Replace. The same pattern follows for tbody, tr
+            // and td.
+            while (strContent.ToLower().IndexOf("<table") > -1)
+            {
+                int index = strContent.ToLower().IndexOf("<table");
+                int count = strContent.ToLower().IndexOf(">", index);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(index, count + 1 - index);
+                }
+                strReturn = strContent;
+            }
+            //过滤TBODY
+            strContent = strContent.ToLower().Replace("</tbody>", "");
+            while (strContent.ToLower().IndexOf("<tbody") > -1)
+            {
+                int index = strContent.ToLower().IndexOf("<tbody");
+                int count = strContent.ToLower().IndexOf(">", index);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(index, count + 1 - index);
+                }
+                strReturn = strContent;
+            }
+            //过滤里面的tr
+            strContent = strContent.ToLower().Replace("</tr>", "");
+            while (strContent.ToLower().IndexOf("<tr") > -1)
+            {
+                int index = strContent.ToLower().IndexOf("<tr");
+                int count = strContent.ToLower().IndexOf(">", index);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(index, count + 1 - index);
+                }
+                strReturn = strContent;
+            }
+            //过滤里面的td
+            strContent = strContent.ToLower().Replace("</td>", "");
+            while (strContent.ToLower().IndexOf("<td") > -1)
+            {
+                int index = strContent.ToLower().IndexOf("<td");
+                int count = strContent.ToLower().IndexOf(">", index);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(index, count + 1 - index);
+                }
+                strReturn = strContent;
+            }
+            return strReturn;
+        }
+
+        /// <summary>
+        /// 过滤页面中的IMG
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftImg(string strstring)
+        {
+            string strReturn = "";
+
+            string strContent = strstring;
+            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<IMG ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (strTempArray.Length > 1)
+            {
+                for (int i = 0; i < strTempArray.Length; i++)
+                {
+
+                    // After the '<IMG ' split, the first '>' in each piece closes the image tag.
+                    // The text after it is kept, and later '>' characters are put back. "x<img
+                    // src=a.gif>y<b>z" becomes "xy<b>z".
+                    string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], ">", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (strTemp.Length > 1)
+                    {
+                        for (int j = 0; j < strTemp.Length; j++)
+                        {
+                            if (j != 0)
+                            {
+                                strReturn += strTemp[j];
+                                // A '>' is restored only between parts, where the split removed
+                                // one.
+                                if (j < strTemp.Length - 1)
+                                    strReturn += ">";
+                            }
+                        }
+                    }
+                    else
+                        strReturn += strTempArray[i];
+                }
+                return strReturn;
+            }
+            else return strContent;
+
+
+
+        }
+
+        /// <summary>
+        /// 过滤页面中的Object
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftObject(string strstring)
+        {
+            string strReturn = "";
+
+            string strContent = strstring;
+            // This follows siftScript: '<Object ' with a trailing space opens the span, and the
+            // first '</Object>' in each piece ends it, case-insensitively.
+            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<Object ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (strTempArray.Length > 1)
+            {
+                for (int i = 0; i < strTempArray.Length; i++)
+                {
+
+                    string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], "</Object>", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (strTemp.Length > 1)
+                    {
+                        for (int j = 0; j < strTemp.Length; j++)
+                        {
+                            if (j != 0)
+                                strReturn += strTemp[j];
+                        }
+                    }
+                    else
+                        strReturn += strTempArray[i];
+                }
+                return strReturn;
+            }
+            else return strContent;
+
+
+
+        }
+
+        /// <summary>
+        ///过滤页面中的Html标记
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftHTML(string strstring)
+        {
+            string strReturn = "";
+
+
+            string strContent = strstring;
+            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            if (strTempArray.Length > 1)
+            {
+                for (int i = 0; i < strTempArray.Length; i++)
+                {
+
+                    // Everything from each '<' to the next '>' is dropped, so "a<b>c" becomes
+                    // "ac". A '<' with no later '>' is still removed but the text after it is
+                    // kept, so "a < b" becomes "a  b". Extra '>' characters are dropped too, so
+                    // "a<b>c>d" becomes "acd".
+                    string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], ">", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    if (strTemp.Length > 1)
+                    {
+                        for (int j = 0; j < strTemp.Length; j++)
+                        {
+                            if (j != 0)
+                                strReturn += strTemp[j];
+                        }
+                    }
+                    else
+                        strReturn += strTempArray[i];
+                }
+                return strReturn;
+            }
+            else return strContent;
+
+
+        }
+
+        /// <summary>
+        /// 过滤页面中的A链接
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <returns>过滤后返回的HTML字符串</returns>
+        public static string siftA(string strstring)
+        {
+            // Only "</a>" and "</A>" are removed as closing tags, while opening tags are found
+            // case-insensitively through ToLower.
+            string strReturn = "";//返回值
+            //过滤链接
+            string strContent = strstring.Replace("</a>", "").Replace("</A>", "");
+            strReturn = strContent;
+            // The '<a' test matches any tag whose name begins with 'a', such as <abbr> or <area>,
+            // and removes it from '<' through the next '>'.
+            while (strContent.ToLower().IndexOf("<a") >-1)
+            {
+                int intIndex = strContent.ToLower().IndexOf("<a");
+                int count = strContent.ToLower().IndexOf(">", intIndex);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(intIndex, count + 1 - intIndex);
+                }
+                strReturn = strContent;
+            }
+            return strReturn;
+        }
+
+        /// <summary>
+        /// 对HTML字符串进行过滤
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <param name="strBegin">开始标记</param>
+        /// <param name="strEnd">结束标记</param>
+        /// <returns></returns>
+        /// <remarks>抹去strBegin开始的strEnd为结束的字符串,如果未查到取得strBegin到该strBegin所在标签</remarks>
+        /// 
+        public static string siftPublic(string strstring, string strBegin, string strEnd)
+        {
+
+            string strReturn = "";//返回值
+            string strContent = strstring;
+            strReturn = strContent;
+            // The text is lower-cased before searching, so strBegin must be given in lower case to
+            // match. Each match is removed through the next '>'.
+            while (strContent.ToLower().IndexOf(strBegin) > -1)
+            {
+                int intIndex = strContent.ToLower().IndexOf(strBegin);
+                int count = strContent.ToLower().IndexOf(">", intIndex);
+                if (count > 1)
+                {
+                    strContent = strContent.Remove(intIndex, count + 1 - intIndex);
+                }
+                strReturn = strContent;
+            }
+            return strReturn;
+
+        }
+
+        /// <summary>
+        /// 对某种HTML样式过滤后进行字符串的返回
+        /// </summary>
+        /// <param name="strstring">待过滤的HTML字符串</param>
+        /// <param name="strBegin">开始标记</param>
+        /// <param name="strEnd">结束标记</param>
+        /// <returns></returns>
+        public static string[] GetPublic(string strstring, string strBegin, string strEnd)
+        {
+
+            // strBegin is a regular expression and is matched case-sensitively here. "<td
+            // a>1</td><td>2</td>" with "<td" and "</td>" gives {"1", "2"}, and no match gives an
+            // empty array.
+            string[] strReturn = System.Text.RegularExpressions.Regex.Split(strstring, strBegin);//返回值
+
+            string[] aReturn = new string[strReturn.Length - 1];
+
+            for (int i = 1; i < strReturn.Length; i++)
+            {
+                int intBegin = strReturn[i].ToLower().IndexOf(">");
+                // strEnd is searched in lower-cased text, so it must be lower case. A piece with
+                // no '>', or no strEnd after it, makes this call or the Substring throw.
+                int intEnd = strReturn[i].ToLower().IndexOf(strEnd, intBegin);
+                aReturn[i - 1] = strReturn[i].Substring(intBegin + 1, intEnd - intBegin - 1);
+            }
+            return aReturn;
+
+        }
+
+        public static string GetStrPublic(string strstring, string strBegin, string strEnd)
+        {
+            string strReturn = strstring;//返回值
+            int intBegin = strstring.ToLower().IndexOf(strBegin.ToLower());
+            int intEnd = strstring.ToLower().IndexOf(strEnd.ToLower(), intBegin);
+            // This returns the first span from strBegin through strEnd inclusive, matched
+            // case-insensitively. "x<B>y</b>z" with "<b>" and "</b>" gives "<B>y</b>". It throws
+            // when either marker is missing.
+            strReturn = strstring.Substring(intBegin, intEnd - intBegin + strEnd.Length);
+
+
+            return strReturn;
+        }
+
+        public static string getAtt(string strstring, string strAtt)
+        {
+            string strContent1 = "";
+            string strContent2 = "";
+            try
+            {
+                // strAtt is a regular expression. When it does not occur, index 1 is out of range
+                // and null is returned.
+                strContent1 = System.Text.RegularExpressions.Regex.Split(strstring, strAtt)[1];//返回值
+            }
+            catch
+            {
+                return null;
+            }
+            // Every '="' is removed and the result is cut at the next '"', so only double-quoted
+            // values are read. "<img src=\"a.gif\">" with "src" gives "a.gif".
+            string strContent=strContent1.Replace("=\"", "").Trim();
+            char[] a = new Char[1];
+            a[0] = '"';
+            strContent2 = strContent.Split(a)[0];
+            return strContent2;
+        }
+
+
+
+        /// <summary>
+        /// 匹配字符串[将自动生成具有一定标签格式要求的字符串数组]
+        /// </summary>
+        /// <param name="strstring">待匹配的字符串</param>
+        /// <param name="strState">匹配条件开始</param>
+        /// <param name="strEnd">结束</param>
+        /// <returns></returns>
+        /// <remarks>将自动生成具有一定标签格式要求的字符串数组</remarks>
+        public static string[] clsLable(string strstring, string strState, string strEnd)
+        {
+
+            // The array has one slot per split piece, which is the number of matches plus one, so
+            // at least the last slot stays null. "<b>1</b><b>2</b>" with "<b>" and "</b>" gives
+            // {"<b>1</b>", "<b>2</b>", null}.
+            string[] strReturn = new string[System.Text.RegularExpressions.Regex.Split(strstring, strState, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Length];//返回值
+            string strContent = strstring;
+            for (int i = 0; i < strReturn.Length; i++)
+            {
+                // The search runs on lower-cased text, so strState and strEnd must be lower case
+                // to match. Each found span is removed, so the next pass finds the following one.
+                int indexBegin = strContent.ToLower().IndexOf(strState);
+                if (indexBegin > -1)
+                {
+                    int indexEnd = strContent.ToLower().IndexOf(strEnd, indexBegin);
+                    if (indexEnd > 1)
+                    {
+                        strReturn[i] = strContent.Substring(indexBegin, indexEnd + strEnd.Length - indexBegin);
+                        strContent = strContent.Remove(indexBegin, indexEnd + strEnd.Length - indexBegin);
+                    }
+                }
+            }
+            return strReturn;
+        }
+    }
+}
