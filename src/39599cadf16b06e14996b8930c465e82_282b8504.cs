@@ -599,14 +599,12 @@ namespace MiteTo
         /// <returns>过滤后返回的HTML字符串</returns>
         public static string siftTable(string strstring)
         {
-            // The whole input is lower-cased, so the returned text is lower case throughout, not
-            // only in the removed tags.
             string strReturn = "";//返回值
             //过滤Table
-            string strContent = strstring.ToLower().Replace("</table>", "");
+            string strContent = Regex.Replace(strstring, "</table>", "", RegexOptions.IgnoreCase);
             strReturn = strContent;
             // Each opening tag is cut from '<table' through the next '>', attributes included.
-            // Closing tags were already removed by Replace. The same pattern follows for tbody, tr
+            // Closing tags were already removed by Regex.Replace. The same pattern follows for tbody, tr
             // and td.
             while (strContent.ToLower().IndexOf("<table") > -1)
             {
@@ -619,7 +617,7 @@ namespace MiteTo
                 strReturn = strContent;
             }
             //过滤TBODY
-            strContent = strContent.ToLower().Replace("</tbody>", "");
+            strContent = Regex.Replace(strContent, "</tbody>", "", RegexOptions.IgnoreCase);
             while (strContent.ToLower().IndexOf("<tbody") > -1)
             {
                 int index = strContent.ToLower().IndexOf("<tbody");
@@ -631,7 +629,7 @@ namespace MiteTo
                 strReturn = strContent;
             }
             //过滤里面的tr
-            strContent = strContent.ToLower().Replace("</tr>", "");
+            strContent = Regex.Replace(strContent, "</tr>", "", RegexOptions.IgnoreCase);
             while (strContent.ToLower().IndexOf("<tr") > -1)
             {
                 int index = strContent.ToLower().IndexOf("<tr");
@@ -643,7 +641,7 @@ namespace MiteTo
                 strReturn = strContent;
             }
             //过滤里面的td
-            strContent = strContent.ToLower().Replace("</td>", "");
+            strContent = Regex.Replace(strContent, "</td>", "", RegexOptions.IgnoreCase);
             while (strContent.ToLower().IndexOf("<td") > -1)
             {
                 int index = strContent.ToLower().IndexOf("<td");
@@ -918,10 +916,9 @@ namespace MiteTo
         public static string[] clsLable(string strstring, string strState, string strEnd)
         {
 
-            // The array has one slot per split piece, which is the number of matches plus one, so
-            // at least the last slot stays null. "<b>1</b><b>2</b>" with "<b>" and "</b>" gives
-            // {"<b>1</b>", "<b>2</b>", null}.
-            string[] strReturn = new string[System.Text.RegularExpressions.Regex.Split(strstring, strState, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Length];//返回值
+            // The array has one slot per match. "<b>1</b><b>2</b>" with "<b>" and "</b>" gives
+            // {"<b>1</b>", "<b>2</b>"}.
+            string[] strReturn = new string[System.Text.RegularExpressions.Regex.Split(strstring, strState, System.Text.RegularExpressions.RegexOptions.IgnoreCase).Length - 1];//返回值
             string strContent = strstring;
             for (int i = 0; i < strReturn.Length; i++)
             {

@@ -511,7 +511,7 @@ namespace MiteTo
         {
             Regex r = new Regex("[\u4e00-\u9fa5]");
 
-            String rtnPrefix = " ";
+            String rtnPrefix = "";
             for (int i = 0; i < str.Length; i++)
             {
                 if (r.IsMatch(str.Substring(i, 1)))
@@ -754,7 +754,7 @@ namespace MiteTo
                         string[] strRePath = System.Text.RegularExpressions.Regex.Split(strRtn, "../");
 
                         //所包含的斜杠个数
-                        int intPrex = strUrl.Length - strRePath.Length;
+                        int intPrex = strUrl.Length - strRePath.Length + 1;
 
                         for (int intFor = 0; intFor < intPrex; intFor++)
                         {
@@ -997,7 +997,7 @@ namespace MiteTo
         public static string strDate(int year, int moeth, int day)
         {
             //年月日不能超过农历日期，否则出错
-            string tmpStr = calendar.ToDateTime(year, 1, moeth,day,12,2,1).ToString("yyyy-MM-dd");
+            string tmpStr = calendar.ToDateTime(year, moeth, day, 12, 2, 1, 0).ToString("yyyy-MM-dd");
 
             return tmpStr;
         }

@@ -129,9 +129,8 @@ namespace MiteTo
             HttpCookie Update = HttpContext.Current.Request.Cookies[CkeName];
             if (Update != null)
             {
-                // This changes only the request copy; nothing is added to the response, so the
-                // browser keeps the old value.
                 Update.Values[strName] = System.Web.HttpUtility.UrlEncode(strValue);
+                HttpContext.Current.Response.AppendCookie(Update);
             }
         }
         #endregion

@@ -128,9 +128,8 @@ namespace MiteTo
             System.IO.StreamWriter w = null;
             try
             {
-                // Opened in append mode: an existing file gets content added at its end, a missing
-                // one is created.
-                w = new System.IO.StreamWriter(a, true, code);
+                // An existing file is overwritten, a missing one is created.
+                w = new System.IO.StreamWriter(a, false, code);
                 w.Write(content);
                 w.Flush();
                 w.Close();

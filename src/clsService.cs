@@ -229,7 +229,7 @@ namespace MiteTo
             sql = "select " + strField + " FROM " + TableName;
             DataTable dst = new DataTable();
 
-            dst = MiteTo.clsSqlConn.sqlPaging(sql, intPageValue, Coding, field, true);
+            dst = MiteTo.clsSqlConn.sqlPaging(sql, Coding, intPageValue, field, true);
 
             return dst;
         }

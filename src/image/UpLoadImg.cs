@@ -35,8 +35,8 @@ namespace MiteTo.image
                 int intRand = rnd.Next(0, 9999);
                 string strFileNm = "";
 
-                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString()));
-                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
+                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString()));
+                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
 
                 strFileNm = DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + DateTime.Now.ToString("ddHHssffff") + strFileName;
 
@@ -129,7 +129,7 @@ namespace MiteTo.image
                 myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
 
                 string strOldFileName = hpf.FileName;
-                string smallPath = clsJavaScript.page.Server.MapPath("~/Upload/") + fileName;
+                string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
 
                 double dw, dh;
@@ -242,8 +242,8 @@ namespace MiteTo.image
                 int intRand = rnd.Next(0, 9999);
                 string strFileNm = "";
 
-                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString()));
-                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
+                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString()));
+                clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
 
                 strFileNm = DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + DateTime.Now.ToString("ddHHssffff") + strFileName;
 
@@ -311,7 +311,7 @@ namespace MiteTo.image
                 myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
 
                 string strOldFileName = hpf.FileName;
-                string smallPath = clsJavaScript.page.Server.MapPath("~/Upload/") + fileName;
+                string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
 
                 double dw, dh;
@@ -429,8 +429,8 @@ namespace MiteTo.image
             string strFileName = DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + DateTime.Now.ToString("ddHHssffff");
             strFileName = strFileName.Replace("-", "/");
             
-            clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString()));
-            clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upLoad/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
+            clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString()));
+            clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString()));
 
             string[] strName3 = strName2.Split('/');
             strName2 = "~/upload/" + strFileName + "." + strName3[strName3.Length - 1];
