@@ -112,6 +112,14 @@ namespace MiteTo.Tests
         }
 
         [Fact]
+        public void PageScriptText()
+        {
+            Assert.Equal("<script language=\"javascript\" type=\"text/javascript\">\nalert(\"a\\nb\")</script>", clsJavaScript.htmlShow("a\nb"));
+            Assert.Equal("<script language=\"javascript\" type=\"text/javascript\">\nalert(\"back\");window.history.go(-1);</script>", clsJavaScript.HtmlShowGoHistory("back"));
+            Assert.Equal("<script language='javascript' >alert('moved');location.href='b.aspx'</script>", clsJavaScript.HtmlShowAndRedirect("moved", "b.aspx"));
+        }
+
+        [Fact]
         public void PasswordHashes()
         {
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", clsCommon.strMd5("abc", ""));
