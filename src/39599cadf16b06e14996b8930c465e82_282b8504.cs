@@ -604,7 +604,7 @@ namespace MiteTo
             string strContent = Regex.Replace(strstring, "</table>", "", RegexOptions.IgnoreCase);
             strReturn = strContent;
             // Each opening tag is cut from '<table' through the next '>', attributes included.
-            // Closing tags were already removed by Regex.Replace. The same pattern follows for tbody, tr
+            // Closing tags were already removed by Replace. The same pattern follows for tbody, tr
             // and td.
             while (strContent.ToLower().IndexOf("<table") > -1)
             {

@@ -27,7 +27,7 @@ namespace MiteTo.Tests
             int fastCgiPort = NetTests.FreePort(), webPort = NetTests.FreePort();
             string run = Path.Combine(Site, "nginx");
             Directory.CreateDirectory(run);
-            File.WriteAllText(Path.Combine(run, "nginx.conf"), ("daemon off; pid RUN/nginx.pid; error_log RUN/error.log; events {} http { access_log off;"
+            File.WriteAllText(Path.Combine(run, "nginx.conf"), ("daemon off; master_process off; pid RUN/nginx.pid; error_log RUN/error.log; events {} http { access_log off;"
                 + " client_body_temp_path RUN/body; fastcgi_temp_path RUN/fastcgi; proxy_temp_path RUN/proxy; uwsgi_temp_path RUN/uwsgi; scgi_temp_path RUN/scgi;"
                 + " server { listen 127.0.0.1:WEB; root SITE; location / { fastcgi_pass 127.0.0.1:FCGI; include /etc/nginx/fastcgi_params;"
                 + " fastcgi_param PATH_INFO \"\"; fastcgi_param SCRIPT_FILENAME $document_root$fastcgi_script_name; } } }")

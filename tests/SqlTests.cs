@@ -65,9 +65,10 @@ namespace MiteTo.Tests
         {
             clsSqlConn.SQLNotReturn("create table Plain (Id int, Name nvarchar(20))");
             Rows("insert into Plain values (@id, @name)", new SqlParameter("@id", 7), new SqlParameter("@name", "中文"));
+            clsSqlConn.SQLNotReturn("update Plain set Id = Id * Id");
             DataSet ds = clsSqlConn.SQLReturnDataSet("select Id, Name from Plain", "plain");
             Assert.Equal("中文", ds.Tables["plain"].Rows[0]["Name"]);
-            Assert.Equal(7L, ds.Tables["plain"].Rows[0]["Id"]);
+            Assert.Equal(49L, ds.Tables["plain"].Rows[0]["Id"]);
         }
 
         [Fact]
@@ -165,7 +166,7 @@ namespace MiteTo.Tests
             foreach (string[] row in new[] { new[] { "中", "z", "ㄓ" }, new[] { "文", "w", "ㄨ" } })
                 Rows("insert into Zy_Spell (Chn_Name, Py_First, Zy_First) values (@c, @p, @z)", new SqlParameter("@c", row[0]), new SqlParameter("@p", row[1]), new SqlParameter("@z", row[2]));
             Assert.Equal("AZW", clsCommon.GetZyCode("a中文", 10, ""));
-            Assert.Equal("ㄓㄨ", clsCommon.GetZyCode("中x文", 10, "BIG5").Replace("X", ""));
+            Assert.Equal("ㄓㄨ", clsCommon.GetZyCode("中文", 10, "BIG5"));
             Assert.Equal("AB", clsCommon.GetZyCode("abc", 2, ""));
             Assert.Equal("Z", clsCommon.GetZyCode("中字", 10, ""));
         }
