@@ -278,13 +278,14 @@ namespace MiteTo.Stubs
                 }
                 rows.Add(row);
             }
+            for (int i = 0; i < count; i++) if (kinds[i] == 0) kinds[i] = 3;
             w.Write((byte)0x81);
             w.Write((ushort)count);
             for (int i = 0; i < count; i++)
             {
                 w.Write(0);
                 w.Write((ushort)0x0009);   // nullable, updatable unknown
-                int kind = kinds[i] == 0 ? 3 : kinds[i];
+                int kind = kinds[i];
                 if (kind == 1) w.Write(new byte[] { 0x26, 8 });
                 else if (kind == 2) w.Write(new byte[] { 0x6D, 8 });
                 else if (kind == 3) { w.Write(new byte[] { 0xE7, 0xFF, 0xFF }); w.Write(Collation); }
@@ -297,14 +298,14 @@ namespace MiteTo.Stubs
                 for (int i = 0; i < count; i++)
                 {
                     object v = row[i];
-                    int kind = kinds[i] == 0 ? 3 : kinds[i];
+                    int kind = kinds[i];
                     if (v == null && kind <= 2) w.Write((byte)0);
                     else if (v == null) w.Write(ulong.MaxValue);
                     else if (kind == 1) { w.Write((byte)8); w.Write(Convert.ToInt64(v)); }
                     else if (kind == 2) { w.Write((byte)8); w.Write(Convert.ToDouble(v)); }
                     else
                     {
-                        byte[] bytes = kind == 4 && v is byte[] ? (byte[])v : Encoding.Unicode.GetBytes(v is byte[] ? Encoding.UTF8.GetString((byte[])v) : Convert.ToString(v));
+                        byte[] bytes = kind == 4 ? (byte[])v : Encoding.Unicode.GetBytes(v is byte[] ? Encoding.UTF8.GetString((byte[])v) : Convert.ToString(v));
                         w.Write((ulong)bytes.Length);
                         if (bytes.Length > 0) { w.Write(bytes.Length); w.Write(bytes); }
                         w.Write(0);
