@@ -485,7 +485,7 @@ namespace MiteTo
             string[] strTempArray = strContent.Split('<');//以<为分隔符分隔字符串
             string strReturn = "";
             strReturn += strTempArray[0];
-            for (int i = 0; i < strTempArray.Length; i++)
+            for (int i = 1; i < strTempArray.Length; i++)
             {
                 if (i < strTempArray.Length - 1)
                 {
@@ -499,7 +499,9 @@ namespace MiteTo
                             string[] strArrayTemp1 = strArrayTemp[j].Split(' ');//以' '为分隔符分隔字符串（包含属性名称的字符串）
                             if (j < strArrayTemp.Length - 1)
                             {
-                                for (int k = 0; k < strArrayTemp1.Length; k++)
+                                // Only the tag (j == 0) goes through the words; the text between later
+                                // '>' characters is copied as is.
+                                for (int k = 0; j == 0 && k < strArrayTemp1.Length; k++)
                                 {
                                     if (k == 0)
                                     {
@@ -516,7 +518,7 @@ namespace MiteTo
                                     }
 
                                 }
-                                strReturn += ">";
+                                if (j == 0) strReturn += ">";
                                 if (j > 0)
                                     strReturn = strReturn + strArrayTemp[j] + ">";
                             }
@@ -527,9 +529,9 @@ namespace MiteTo
                                     if (k == 0)
                                     {
                                         if (strArrayTemp1.Length == 1)
-                                            strReturn += strArrayTemp1[k].ToUpper();
+                                            strReturn += strArrayTemp1[k];
                                         else
-                                            strReturn = strReturn + strArrayTemp1[k].ToUpper() + " ";
+                                            strReturn = strReturn + strArrayTemp1[k] + " ";
                                     }
                                     else
                                     {
@@ -542,6 +544,7 @@ namespace MiteTo
                             }
                         }
                     }
+                    else strReturn = strReturn + "<" + strTemp;
                 }
                 else strReturn = strReturn + "<" + strTempArray[i];
 
@@ -560,9 +563,9 @@ namespace MiteTo
 
             string strContent = strstring;
 
-            // The pattern includes the trailing space, so only opening tags followed by a space
-            // are matched, case-insensitively. "a<script src=x></script>b" becomes "ab".
-            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<SCRIPT ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            // An opening tag is "<script" followed by white space or '>', matched
+            // case-insensitively. "a<script src=x></script>b" and "a<script>x</script>b" become "ab".
+            string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<SCRIPT[\\s>]", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (strTempArray.Length > 1)
             {
                 for (int i = 0; i < strTempArray.Length; i++)
@@ -603,9 +606,9 @@ namespace MiteTo
             //过滤Table
             string strContent = Regex.Replace(strstring, "</table>", "", RegexOptions.IgnoreCase);
             strReturn = strContent;
-            // Each opening tag is cut from '<table' through the next '>', attributes included.
-            // Closing tags were already removed by Replace. The same pattern follows for tbody, tr
-            // and td.
+            // Each opening tag is cut from '<table' through the next '>', attributes included; a
+            // marker with no '>' after it is left. Closing tags were already removed by Replace.
+            // The same pattern follows for tbody, tr and td.
             while (strContent.ToLower().IndexOf("<table") > -1)
             {
                 int index = strContent.ToLower().IndexOf("<table");
@@ -615,6 +618,7 @@ namespace MiteTo
                     strContent = strContent.Remove(index, count + 1 - index);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             //过滤TBODY
             strContent = Regex.Replace(strContent, "</tbody>", "", RegexOptions.IgnoreCase);
@@ -627,6 +631,7 @@ namespace MiteTo
                     strContent = strContent.Remove(index, count + 1 - index);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             //过滤里面的tr
             strContent = Regex.Replace(strContent, "</tr>", "", RegexOptions.IgnoreCase);
@@ -639,6 +644,7 @@ namespace MiteTo
                     strContent = strContent.Remove(index, count + 1 - index);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             //过滤里面的td
             strContent = Regex.Replace(strContent, "</td>", "", RegexOptions.IgnoreCase);
@@ -651,6 +657,7 @@ namespace MiteTo
                     strContent = strContent.Remove(index, count + 1 - index);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             return strReturn;
         }
@@ -675,7 +682,8 @@ namespace MiteTo
                     // The text after it is kept, and later '>' characters are put back. "x<img
                     // src=a.gif>y<b>z" becomes "xy<b>z".
                     string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], ">", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                    if (strTemp.Length > 1)
+                    // The text before the first image tag (i == 0) is kept whole.
+                    if (strTemp.Length > 1 && i > 0)
                     {
                         for (int j = 0; j < strTemp.Length; j++)
                         {
@@ -710,8 +718,8 @@ namespace MiteTo
             string strReturn = "";
 
             string strContent = strstring;
-            // This follows siftScript: '<Object ' with a trailing space opens the span, and the
-            // first '</Object>' in each piece ends it, case-insensitively.
+            // '<Object ' with a trailing space opens the span, and the first '</Object>' in each
+            // piece ends it, case-insensitively.
             string[] strTempArray = System.Text.RegularExpressions.Regex.Split(strContent, "<Object ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (strTempArray.Length > 1)
             {
@@ -757,10 +765,10 @@ namespace MiteTo
 
                     // Everything from each '<' to the next '>' is dropped, so "a<b>c" becomes
                     // "ac". A '<' with no later '>' is still removed but the text after it is
-                    // kept, so "a < b" becomes "a  b". Extra '>' characters are dropped too, so
-                    // "a<b>c>d" becomes "acd".
+                    // kept, so "a < b" becomes "a  b". Extra '>' characters after a tag are dropped
+                    // too, so "a<b>c>d" becomes "acd"; the text before the first '<' is kept whole.
                     string[] strTemp = System.Text.RegularExpressions.Regex.Split(strTempArray[i], ">", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                    if (strTemp.Length > 1)
+                    if (strTemp.Length > 1 && i > 0)
                     {
                         for (int j = 0; j < strTemp.Length; j++)
                         {
@@ -791,17 +799,18 @@ namespace MiteTo
             //过滤链接
             string strContent = strstring.Replace("</a>", "").Replace("</A>", "");
             strReturn = strContent;
-            // The '<a' test matches any tag whose name begins with 'a', such as <abbr> or <area>,
-            // and removes it from '<' through the next '>'.
-            while (strContent.ToLower().IndexOf("<a") >-1)
+            // "<a" followed by white space or '>' opens a link, which is removed from '<' through
+            // the next '>'; other tags such as <abbr> or <area> stay.
+            while (Regex.IsMatch(strContent, "<a[\\s>]", RegexOptions.IgnoreCase))
             {
-                int intIndex = strContent.ToLower().IndexOf("<a");
+                int intIndex = Regex.Match(strContent, "<a[\\s>]", RegexOptions.IgnoreCase).Index;
                 int count = strContent.ToLower().IndexOf(">", intIndex);
                 if (count > 1)
                 {
                     strContent = strContent.Remove(intIndex, count + 1 - intIndex);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             return strReturn;
         }
@@ -821,17 +830,20 @@ namespace MiteTo
             string strReturn = "";//返回值
             string strContent = strstring;
             strReturn = strContent;
-            // The text is lower-cased before searching, so strBegin must be given in lower case to
-            // match. Each match is removed through the next '>'.
+            // The text is lower-cased before searching, so strBegin and strEnd must be given in
+            // lower case to match. Each match is removed through the next strEnd, or through the
+            // next '>' when strEnd is empty or not found.
             while (strContent.ToLower().IndexOf(strBegin) > -1)
             {
                 int intIndex = strContent.ToLower().IndexOf(strBegin);
-                int count = strContent.ToLower().IndexOf(">", intIndex);
+                int count = strEnd.Length > 0 ? strContent.ToLower().IndexOf(strEnd, intIndex + strBegin.Length) : -1;
+                count = count > -1 ? count + strEnd.Length - 1 : strContent.ToLower().IndexOf(">", intIndex);
                 if (count > 1)
                 {
                     strContent = strContent.Remove(intIndex, count + 1 - intIndex);
                 }
                 strReturn = strContent;
+                if (count <= 1) break;//nothing was cut: nothing more to cut
             }
             return strReturn;
 

@@ -566,15 +566,15 @@ namespace MiteTo
             int intFlag = 0;
 
             //如果有非法字符，就在其前后加上空格
-            for (int i = 0; i < strMeta.Length - 1; i++)
+            for (int i = 0; i < strMeta.Length; i++)
             {
                 if (strReturn.ToLower().IndexOf(strMeta[i]) > -1)
                 {
 
                     string strTag = strMeta[i];
-                    string strNewTag = "%20" + strMeta[i] + "%20";
+                    string strNewTag = "%20$0%20";//$0 keeps the keyword as it was written
 
-                    strReturn = strReturn.Replace(strTag, strNewTag);
+                    strReturn = Regex.Replace(strReturn, strTag, strNewTag, RegexOptions.IgnoreCase);
                     intFlag = 1;
                 }
 
@@ -613,15 +613,15 @@ namespace MiteTo
             int intFlag = 0;
 
             //如果有非法字符，就在其前后加上空格
-            for (int i = 0; i < strMeta.Length - 1; i++)
+            for (int i = 0; i < strMeta.Length; i++)
             {
                 if (strReturn.ToLower().IndexOf(strMeta[i]) > -1)
                 {
 
                     string strTag = strMeta[i];
-                    string strNewTag = "%20" + strMeta[i] + "%20";
+                    string strNewTag = "%20$0%20";//$0 keeps the keyword as it was written
 
-                    strReturn = strReturn.Replace(strTag, strNewTag);
+                    strReturn = Regex.Replace(strReturn, strTag, strNewTag, RegexOptions.IgnoreCase);
                     intFlag = 1;
                 }
 
@@ -751,7 +751,7 @@ namespace MiteTo
                     else
                     {
                         //获取开始有多少个../
-                        string[] strRePath = System.Text.RegularExpressions.Regex.Split(strRtn, "../");
+                        string[] strRePath = System.Text.RegularExpressions.Regex.Split(strRtn, "\\.\\./");
 
                         //所包含的斜杠个数
                         int intPrex = strUrl.Length - strRePath.Length + 1;
@@ -1402,12 +1402,13 @@ namespace MiteTo
         /// <returns></returns>
         public static bool SendEmail(string strFromEmailAddrdss, string strFromEMailUserName, string strFromEMailUserPsw, string strEMailServerAddress, int port, string strToEMailAddress, string strSubject, string strBody, string strAppendFilePath)
         {
+            System.Net.Mail.MailMessage mmMessage = null;
             try
             {
                 System.Net.Mail.Attachment attachment = null;
                 System.Net.Mail.MailAddress maFrom = new System.Net.Mail.MailAddress(strFromEmailAddrdss);
                 System.Net.Mail.MailAddress maTo = new System.Net.Mail.MailAddress(strToEMailAddress);
-                System.Net.Mail.MailMessage mmMessage = new System.Net.Mail.MailMessage(maFrom, maTo);
+                mmMessage = new System.Net.Mail.MailMessage(maFrom, maTo);
                 mmMessage.Subject = strSubject;
                 mmMessage.Body = strBody;
                 mmMessage.IsBodyHtml = true;
@@ -1431,6 +1432,7 @@ namespace MiteTo
             }
             catch (Exception ex)
             {
+                if (mmMessage != null) mmMessage.Dispose();//closes the attachment too
                 return false;
             }
         }

@@ -91,6 +91,7 @@ namespace MiteTo
             // Each call builds a fresh cookie, so it replaces the whole browser cookie of this
             // name; keys not listed in arrFile are lost.
             HttpCookie ck = new HttpCookie(CkeName);
+            ck.Domain = domain;
             // The expiry is absolute: with expires = 1 and a call at noon, the cookie lapses at
             // noon the next day; 0 expires it at once.
             ck.Expires = DateTime.Now.AddDays(expires);
@@ -111,6 +112,7 @@ namespace MiteTo
         {
             #region
             HttpCookie ck = new HttpCookie(CkeName);
+            ck.Domain = domain;
             for (int i = 0; i < arrFile.Length; i++)
             {
                 ck.Values[arrFile[i]] = System.Web.HttpUtility.UrlEncode(arrValue[i]);
@@ -130,6 +132,7 @@ namespace MiteTo
             if (Update != null)
             {
                 Update.Values[strName] = System.Web.HttpUtility.UrlEncode(strValue);
+                Update.Domain = domain;
                 HttpContext.Current.Response.AppendCookie(Update);
             }
         }
@@ -144,6 +147,7 @@ namespace MiteTo
                 // Set replaces a key that already exists instead of adding a second value under
                 // the same name.
                 Insert.Values.Set(strName, System.Web.HttpUtility.UrlEncode(strValue));
+                Insert.Domain = domain;
                 HttpContext.Current.Response.AppendCookie(Insert);
             }
 
@@ -157,9 +161,8 @@ namespace MiteTo
         public string readCookie(string strName)
         {
             HttpCookie getck = HttpContext.Current.Request.Cookies[CkeName];
-            // If no cookie of this name came in, getck is null and this throws
-            // NullReferenceException.
-            string strreturn = System.Web.HttpUtility.UrlDecode(getck.Values[strName]);
+            // If no cookie of this name came in, the value is null.
+            string strreturn = getck == null ? null : System.Web.HttpUtility.UrlDecode(getck.Values[strName]);
             return strreturn;
         }
         #endregion
@@ -186,6 +189,7 @@ namespace MiteTo
         public void deleteCookie()
         {
             HttpCookie ck = new HttpCookie(CkeName);
+            ck.Domain = domain;
             // Setting an expiry that is already past makes the browser drop the cookie.
             ck.Expires = DateTime.Now;
             HttpContext.Current.Response.Cookies.Add(ck);

@@ -543,10 +543,9 @@ namespace MiteTo
             string filepath = math;
             System.IO.FileInfo file = new System.IO.FileInfo(filepath);
             string filename = file.Name;
-            // Opens the file before any header is touched, so a missing or locked file throws here
-            // and the response is left as it was; the stream is closed only on the normal path
-            // below.
-            System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.Open);
+            // Opens the file, for reading only, before any header is touched, so a missing or locked
+            // file throws here and the response is left as it was.
+            System.IO.FileStream fs = new System.IO.FileStream(filepath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             // Buffering is switched on and earlier content and headers are cleared, so only the
             // file bytes and the headers set below reach the browser.
             clsJavaScript.page.Response.Buffer = true;
@@ -1217,10 +1216,16 @@ namespace MiteTo
             // The whole file is read into one array sized from its length, so memory use equals
             // file size, and Convert.ToInt32 throws OverflowException for files above int.MaxValue
             // bytes.
-            int x = fs.Read(filebj, 0, Convert.ToInt32(filelength));
-            clsJavaScript.page.Response.BinaryWrite(filebj);
-            clsJavaScript.page.Response.Flush();
-            fs.Close();
+            try
+            {
+                int x = fs.Read(filebj, 0, Convert.ToInt32(filelength));
+                clsJavaScript.page.Response.BinaryWrite(filebj);
+                clsJavaScript.page.Response.Flush();
+            }
+            finally
+            {
+                fs.Close();//also when the browser goes away during Flush
+            }
             // Response.End stops the rest of the page from running, so the stream is closed before
             // it and nothing after this call in the caller executes.
             clsJavaScript.page.Response.End();

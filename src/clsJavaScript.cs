@@ -7,33 +7,39 @@ namespace MiteTo
     {
         protected static System.Web.UI.Page _page = new System.Web.UI.Page();
 
-        public static System.Web.UI.Page page { get { return _page; } set { _page = value; } }
+        // Each request keeps the page it sets in its own HttpContext.Items; outside a request the
+        // shared page is used.
+        public static System.Web.UI.Page page
+        {
+            get { return HttpContext.Current != null && HttpContext.Current.Items["MiteTo.page"] != null ? (System.Web.UI.Page)HttpContext.Current.Items["MiteTo.page"] : _page; }
+            set { if (HttpContext.Current != null) HttpContext.Current.Items["MiteTo.page"] = value; else _page = value; }
+        }
 
         public static void Show(string msg)//弹出提示信息
         {
-            System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "Show", "alert(\"" + msg.Replace("\n", "\\n").Replace("\r", "\\r") + "\");", true);
+            System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "Show", "alert(\"" + HttpUtility.JavaScriptStringEncode(msg) + "\");", true);
         }
 
         public static string htmlShow(string msg)
         {
             string returnString = "<script language=\"javascript\" type=\"text/javascript\">\n";
-            returnString = returnString + "alert(\"" + msg.Replace("\n", "\\n").Replace("\r", "\\r") + "\")";
+            returnString = returnString + "alert(\"" + HttpUtility.JavaScriptStringEncode(msg) + "\")";
             returnString += "</script>";
             return returnString;
         }
         public static void ShowConfirm(System.Web.UI.WebControls.WebControl Control, string msg) //显示确认对话框
         {
-            Control.Attributes.Add("onclick", "return confirm('" + msg + "');");
+            Control.Attributes.Add("onclick", "return confirm('" + HttpUtility.JavaScriptStringEncode(msg) + "');");
         }
 
         public static void ShowGoHistory(string msg)//显示信息并返回到前一个页面
         {
-            System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "ShowGoHistory", "alert('" + msg.ToString() + "');window.history.go(-1);", true);
+            System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "ShowGoHistory", "alert('" + HttpUtility.JavaScriptStringEncode(msg) + "');window.history.go(-1);", true);
         }
         public static string HtmlShowGoHistory(string msg)
         {
             string returnString = "<script language=\"javascript\" type=\"text/javascript\">\n";
-            returnString = returnString + "alert(\"" + msg.Replace("\n", "\\n").Replace("\r", "\\r") + "\");window.history.go(-1);";
+            returnString = returnString + "alert(\"" + HttpUtility.JavaScriptStringEncode(msg) + "\");window.history.go(-1);";
             returnString += "</script>";
             return returnString;
         }
@@ -42,7 +48,7 @@ namespace MiteTo
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<script language='javascript' >");
-            sb.AppendFormat("alert('{0}');", msg);
+            sb.AppendFormat("alert('{0}');", HttpUtility.JavaScriptStringEncode(msg));
             sb.AppendFormat("location.href='{0}'", url);
             sb.Append("</script>");
             System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "ShowAndRedirect", sb.ToString(), false);
@@ -51,7 +57,7 @@ namespace MiteTo
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<script language='javascript' >");
-            sb.AppendFormat("alert('{0}');", msg);
+            sb.AppendFormat("alert('{0}');", HttpUtility.JavaScriptStringEncode(msg));
             sb.AppendFormat("location.href='{0}'", url);
             sb.Append("</script>");
             return sb.ToString();
@@ -92,7 +98,7 @@ namespace MiteTo
         {
             StringBuilder sb = new StringBuilder();
             sb.Append("<script language='javascript' >");
-            sb.AppendFormat("alert('{0}');", msg);
+            sb.AppendFormat("alert('{0}');", HttpUtility.JavaScriptStringEncode(msg));
             sb.AppendFormat("top.location.href='{0}'", url);
             sb.Append("</script>");
             System.Web.UI.ScriptManager.RegisterStartupScript(page, page.GetType(), "ShowAndTopRedirect", sb.ToString(), false);

@@ -37,7 +37,7 @@ namespace MiteTo.Tests
             Url = "http://127.0.0.1:" + webPort + "/Job.aspx?job=";
             for (int i = 0; i < 120; i++)
             {
-                try { Request("ip", null, null, null); return; } catch (WebException) { Thread.Sleep(1000); }
+                try { Request("ip", null, null, null).Close(); return; } catch (WebException) { Thread.Sleep(1000); }
             }
         }
 
@@ -143,6 +143,7 @@ namespace MiteTo.Tests
             using (HttpWebResponse r = host.Request("write-session", null, null, null))
                 Assert.DoesNotContain("expires=", SetCookie(r));
             Assert.Equal("none", host.Value("read&key=a"));
+            Assert.Equal("True", host.Value("read-missing"));
             Assert.Equal("中 x", host.Value("read&key=a", "MttShop=a=%e4%b8%ad+x&b=2"));
             using (HttpWebResponse r = host.Request("update", "MttShop=a=1&b=2", null, null))
                 Assert.Contains("MttShop=a=%e6%96%b0&b=2", SetCookie(r));
@@ -170,13 +171,22 @@ namespace MiteTo.Tests
         public void ScriptsRenderInThePage()
         {
             string page = host.Text("scripts");
-            Assert.Contains("alert(\"hi\\n\");", page);
-            Assert.Contains("alert('back');window.history.go(-1);", page);
+            Assert.Contains("alert(\"say \\\"hi\\\"\\n\");", page);
+            Assert.Contains("alert('it\\u0027s back');window.history.go(-1);", page);
             Assert.Contains("<script language='javascript' >alert('moved');location.href='next.aspx'</script>", page);
             Assert.Contains("alert('top');top.location.href='top.aspx'", page);
             Assert.Contains("var strSet = window.showModalDialog('pick.aspx','arg','dialogWidth:200px');", page);
             Assert.Contains("<script language='javascript' >var ready = 1;</script>", page);
             Assert.Contains("onclick=\"return confirm(&#39;Sure?&#39;);", page);
+        }
+
+        [Fact]
+        public void ScriptsGoToTheirOwnRequestsPage()
+        {
+            var slow = System.Threading.Tasks.Task.Run(() => host.Text("slow-show"));
+            Thread.Sleep(1000);
+            Assert.DoesNotContain("alert(\"mine\");", host.Text("ip"));
+            Assert.Contains("alert(\"mine\");", slow.Result);
         }
 
         [Fact]
@@ -205,6 +215,7 @@ namespace MiteTo.Tests
         {
             Assert.Equal("False", host.Value("type", fileName: "a.png", contentType: "image/x-png", file: Png(4, 4)));
             Assert.Equal("True", host.Value("type", fileName: "a.txt", contentType: "text/plain", file: new byte[] { 65 }));
+            Assert.Equal("False", host.Value("type", fileName: "a.png", contentType: "image/png", file: Png(4, 4)));
         }
 
         [Fact]
@@ -217,6 +228,9 @@ namespace MiteTo.Tests
 
             Assert.Equal(new Size(100, 75), ImageSize(host.Value("update-img-sizes&name=two", fileName: "b.jpg", contentType: "image/jpeg", file: Png(400, 300))));
             Assert.Equal(new Size(200, 150), ImageSize(Uploaded("two.jpg")));
+
+            Assert.Equal(new Size(60, 45), ImageSize(host.Value("update-img&name=three", fileName: "c.png", contentType: "image/png", file: Png(400, 300))));
+            Assert.Equal(new Size(300, 225), ImageSize(Uploaded("three.png")));
         }
 
         [Fact]
@@ -234,6 +248,7 @@ namespace MiteTo.Tests
             string dated = host.Value("file-img-dated", fileName: "D:\\x\\photo.gif", contentType: "image/gif", file: png);
             Assert.Matches(@"^upload/\d{4}/\d{1,2}/\d{10}\.gif$", dated);
             Assert.Equal(png, File.ReadAllBytes(Path.Combine(host.Site, dated)));
+            Assert.Equal("no", host.Value("file-img-dated", fileName: "notes.txt", contentType: "text/plain", file: new byte[] { 65 }));
         }
     }
 }

@@ -45,7 +45,7 @@ namespace MiteTo.Tests
         public void TextWatermarkIsDrawnAtTheGivenPlace()
         {
             string photo = Picture("text.png", 200, 100, Color.White);
-            Assert.Equal("1", shuiyin.fontSy(photo, " MITE ", Color.Blue, 100, 50, 14));
+            Assert.Equal("1", shuiyin.fontSy(photo, " MITE ", Color.Blue, 50, 100, 14));
             int blueRight = 0, blueElsewhere = 0;
             using (var bmp = new Bitmap(photo))
                 for (int x = 0; x < 200; x++)

@@ -75,7 +75,7 @@ namespace MiteTo.Tests
             listener.Start();
             var serving = new Thread(() =>
             {
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < 3; i++)
                 {
                     HttpListenerContext c = listener.GetContext();
                     byte[] page = Encoding.GetEncoding("gb2312").GetBytes("<html><title>新闻</title><div id=body>正文内容</div></html>");
@@ -87,15 +87,17 @@ namespace MiteTo.Tests
             string url = "http://127.0.0.1:" + port + "/news.html";
             Assert.Contains("<title>新闻</title>", getRemoteHtml.GetHtml(url, "gb2312"));
             Assert.Equal(new[] { "新闻", "正文内容" }, getRemoteHtml.getNews(url, new[] { "<TITLE>", "<div id=body>" }, new[] { "</title>", "</div>" }, "gb2312"));
+            Assert.Equal(new[] { null, "正文内容" }, getRemoteHtml.getNews(url, new[] { "<h1>", "<div id=body>" }, new[] { "</h1>", "</div>" }, "gb2312"));
             serving.Join();
             listener.Stop();
         }
 
         [Fact]
-        public void RemotePageRefusedGivesTheMessage()
+        public void RemotePageRefusedGivesNull()
         {
-            string message = getRemoteHtml.GetHtml("http://127.0.0.1:" + FreePort() + "/", "utf-8");
-            Assert.Contains("refused", message, StringComparison.OrdinalIgnoreCase);
+            string url = "http://127.0.0.1:" + FreePort() + "/";
+            Assert.Null(getRemoteHtml.GetHtml(url, "utf-8"));
+            Assert.Equal(new string[2], getRemoteHtml.getNews(url, new[] { "<a>", "<b>" }, new[] { "</a>", "</b>" }, "utf-8"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xunit;
 using MiteTo;
 
@@ -10,12 +11,33 @@ namespace MiteTo.Tests
         public void HtmlFilters()
         {
             Assert.Equal("x<P class=t>1</p>", clsSift.siftHtml("x<p class=t>1</p>"));
+            Assert.Equal("abc", clsSift.siftHtml("abc"));
+            Assert.Equal("<P>one>two three</p>", clsSift.siftHtml("<p>one>two three</p>"));
+            Assert.Equal("1 < 2 <B>ok</b>", clsSift.siftHtml("1 < 2 <b>ok</b>"));
             Assert.Equal("ab<i>c</i>", clsSift.siftScript("a<SCRIPT src=x>alert(1)</script>b<i>c</i>"));
+            Assert.Equal("ab", clsSift.siftScript("a<script>alert(1)</script>b"));
             Assert.Equal("xy<b>z", clsSift.siftImg("x<img src=a.gif>y<b>z"));
+            Assert.Equal("5 > 3 x", clsSift.siftImg("5 > 3 <img src=a.gif>x"));
+            Assert.Equal("5 > 3 x", clsSift.siftHTML("5 > 3 <b>x</b>"));
             Assert.Equal("ab", clsSift.siftObject("a<object data=x><param></Object>b"));
             Assert.Equal("acd", clsSift.siftHTML("a<b>c>d"));
             Assert.Equal("go <b>now</b>", clsSift.siftA("<A href=x>go</A> <b>now</b>"));
             Assert.Equal("xyz", clsSift.siftPublic("x<span class=a>y<span>z", "<span", ""));
+        }
+
+        static string Within5s(Func<string> filter)
+        {
+            Task<string> run = Task.Run(filter);
+            Assert.True(run.Wait(5000), "the filter did not return");
+            return run.Result;
+        }
+
+        [Fact]
+        public void HtmlFiltersReturnOnATagWithNoEnd()
+        {
+            Assert.Equal("a<table border=1", Within5s(() => clsSift.siftTable("a<table border=1")));
+            Assert.Equal("x<a href=y", Within5s(() => clsSift.siftA("x<a href=y")));
+            Assert.Equal("x<span class=a", Within5s(() => clsSift.siftPublic("x<span class=a", "<span", "")));
         }
 
         [Fact]
@@ -49,6 +71,7 @@ namespace MiteTo.Tests
             const string page = "http://a.com/x/y/page.html";
             Assert.Equal("http://a.com/x/y/c.html", clsCommon.webFullUrl("href=", page, "<a href=\"c.html\">c</a>"));
             Assert.Equal("http://a.com/x/c.html", clsCommon.webFullUrl("href=", page, "<a href='../c.html'>c</a>"));
+            Assert.Equal("http://a.com/x/y/img/a.gif", clsCommon.webFullUrl("src=", page, "<img src=\"img/a.gif\">"));
             Assert.Equal("http://a.com/c.html", clsCommon.webFullUrl("href=", page, "<a href=/c.html>c</a>"));
             Assert.Equal("http://b.com/d.html", clsCommon.webFullUrl("src=", page, "<img src=\"http://b.com/d.html\">"));
         }
@@ -99,6 +122,8 @@ namespace MiteTo.Tests
             Assert.Equal("it%27s", clsCommon.FilterHTML("it's"));
             Assert.Equal("", clsCommon.FilterHTML(null));
             Assert.Equal("%20select%20 * from t", clsCommon.FilterHTML("select * from t"));
+            Assert.Equal("%20SELECT%20 * from t", clsCommon.FilterHTML("SELECT * from t"));
+            Assert.Equal("a %20Select%20", clsCommon.FilterHTML("a Select", 20));
             Assert.Equal("a%27b", clsCommon.FilterHTML("a'b select", 5));
             Assert.Equal("abc%27", clsCommon.FilterHTML("abc'defgh", 4));
             Assert.Equal("abc..", clsCommon.SubString("abcdef", 3));
@@ -117,6 +142,8 @@ namespace MiteTo.Tests
             Assert.Equal("<script language=\"javascript\" type=\"text/javascript\">\nalert(\"a\\nb\")</script>", clsJavaScript.htmlShow("a\nb"));
             Assert.Equal("<script language=\"javascript\" type=\"text/javascript\">\nalert(\"back\");window.history.go(-1);</script>", clsJavaScript.HtmlShowGoHistory("back"));
             Assert.Equal("<script language='javascript' >alert('moved');location.href='b.aspx'</script>", clsJavaScript.HtmlShowAndRedirect("moved", "b.aspx"));
+            Assert.Equal("<script language='javascript' >alert('it\\u0027s');location.href='b.aspx'</script>", clsJavaScript.HtmlShowAndRedirect("it's", "b.aspx"));
+            Assert.Equal("<script language=\"javascript\" type=\"text/javascript\">\nalert(\"say \\\"hi\\\" \\\\o/\")</script>", clsJavaScript.htmlShow("say \"hi\" \\o/"));
         }
 
         [Fact]

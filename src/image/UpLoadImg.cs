@@ -8,7 +8,7 @@ namespace MiteTo.image
         public static string strWate = "";//水印图片的路径
         public static bool ImgType(HttpPostedFile hpf)
         {
-            if (hpf.ContentType.ToLower() != "image/jpeg" && hpf.ContentType.ToLower() != "image/pjpeg" && hpf.ContentType.ToLower() != "image/gif" && hpf.ContentType.ToLower() != "image/x-png" && hpf.ContentType.ToLower() != "image/bmp")
+            if (hpf.ContentType.ToLower() != "image/jpeg" && hpf.ContentType.ToLower() != "image/pjpeg" && hpf.ContentType.ToLower() != "image/gif" && hpf.ContentType.ToLower() != "image/x-png" && hpf.ContentType.ToLower() != "image/png" && hpf.ContentType.ToLower() != "image/bmp")
             {
                 return true;
             }
@@ -113,7 +113,7 @@ namespace MiteTo.image
                         case ("image/pjpeg"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/jpeg"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/gif"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Gif); break;
-                        case ("image/x-png"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Png); break;
+                        case ("image/x-png"): case ("image/png"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Png); break;
                         case ("image/bmp"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                     if (blWate)
@@ -124,12 +124,14 @@ namespace MiteTo.image
                 catch (Exception errImg)
                 {
                     clsJavaScript.Show("保存大图失败" + errImg.Message.Replace("\\", ""));
+                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                     return "no";
                 }
                 myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
 
                 string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
+                hpf.InputStream.Position = 0;//the first decode read the stream to its end
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
 
                 double dw, dh;
@@ -206,11 +208,11 @@ namespace MiteTo.image
                         case ("image/pjpeg"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/jpeg"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/gif"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Gif); break;
-                        case ("image/x-png"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Png); break;
+                        case ("image/x-png"): case ("image/png"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Png); break;
                         case ("image/bmp"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                 }
-                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); return "no"; }
+                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); return "no"; }
                 myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose();
 
 
@@ -299,19 +301,21 @@ namespace MiteTo.image
                         case ("image/pjpeg"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/jpeg"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/gif"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Gif); break;
-                        case ("image/x-png"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Png); break;
+                        case ("image/x-png"): case ("image/png"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Png); break;
                         case ("image/bmp"): myThumbnail.Save(bigPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                 }
                 catch (Exception errImg)
                 {
                     clsJavaScript.Show("保存大图失败" + errImg.Message.Replace("\\", ""));
+                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                     return "no";
                 }
                 myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
 
                 string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
+                hpf.InputStream.Position = 0;//the first decode read the stream to its end
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
 
                 double dw, dh;
@@ -388,11 +392,11 @@ namespace MiteTo.image
                         case ("image/pjpeg"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/jpeg"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Jpeg); break;
                         case ("image/gif"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Gif); break;
-                        case ("image/x-png"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Png); break;
+                        case ("image/x-png"): case ("image/png"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Png); break;
                         case ("image/bmp"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                 }
-                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); return "no"; }
+                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); return "no"; }
                 myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose();
 
 
@@ -434,6 +438,11 @@ namespace MiteTo.image
 
             string[] strName3 = strName2.Split('/');
             strName2 = "~/upload/" + strFileName + "." + strName3[strName3.Length - 1];
+            //only image files are saved under the site
+            if (Array.IndexOf(new string[] { "jpg", "jpeg", "gif", "png", "bmp" }, strName3[strName3.Length - 1].ToLower()) < 0)
+            {
+                return "no";
+            }
             try
             {
                 strl.SaveAs(clsJavaScript.page.Server.MapPath(strName2));

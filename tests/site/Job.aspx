@@ -16,20 +16,22 @@
             case "write": cookie.writeCookie(); break;
             case "write-session": cookie.writeCookie(true); break;
             case "read": Response.Write(cookie.boolCookie() ? cookie.readCookie(Request["key"]) : "none"); break;
+            case "read-missing": Response.Write(cookie.readCookie("a") == null); break;
             case "update": cookie.updateCookie("a", "新"); break;
             case "insert": cookie.insertCookie("c", "3"); break;
             case "delete": cookie.deleteCookie(); break;
             case "session-add": cookie.AddCkeSession(Request["key"], Request["value"]); break;
             case "session": foreach (string key in cookie.CkeSession) Response.Write(key + "=" + cookie.CkeSession[key] + ";"); break;
             case "scripts":
-                clsJavaScript.Show("hi\n");
-                clsJavaScript.ShowGoHistory("back");
+                clsJavaScript.Show("say \"hi\"\n");
+                clsJavaScript.ShowGoHistory("it's back");
                 clsJavaScript.ShowAndRedirect("moved", "next.aspx");
                 clsJavaScript.ShowAndTopRedirect("top", "top.aspx");
                 clsJavaScript.ShowModelessDialog("pick.aspx", "arg", "dialogWidth:200px", "a,b");
                 clsJavaScript.ResponseScript("var ready = 1;");
                 clsJavaScript.ShowConfirm(ok, "Sure?");
                 break;
+            case "slow-show": System.Threading.Thread.Sleep(3000); clsJavaScript.Show("mine"); break;
             case "file": clsFileOperations.UpWjl(Server.MapPath("~/files/" + Request["name"]), Request["download"] == "1"); break;
             case "type": Response.Write(UpLoadImg.ImgType(picture)); break;
             case "update-img": Response.Write(UpLoadImg.updateImg(picture, Request["name"], new int[] { 60, 50 })); break;
