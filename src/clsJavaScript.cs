@@ -11,7 +11,7 @@ namespace MiteTo
         // shared page is used.
         public static System.Web.UI.Page page
         {
-            get { return HttpContext.Current != null && HttpContext.Current.Items["MiteTo.page"] != null ? (System.Web.UI.Page)HttpContext.Current.Items["MiteTo.page"] : _page; }
+            get { return (HttpContext.Current == null ? null : HttpContext.Current.Items["MiteTo.page"] as System.Web.UI.Page) ?? _page; }
             set { if (HttpContext.Current != null) HttpContext.Current.Items["MiteTo.page"] = value; else _page = value; }
         }
 

@@ -124,10 +124,12 @@ namespace MiteTo.image
                 catch (Exception errImg)
                 {
                     clsJavaScript.Show("保存大图失败" + errImg.Message.Replace("\\", ""));
-                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                     return "no";
                 }
-                myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
+                finally
+                {
+                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
+                }
 
                 string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
@@ -212,8 +214,8 @@ namespace MiteTo.image
                         case ("image/bmp"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                 }
-                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); return "no"; }
-                myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose();
+                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); return "no"; }
+                finally { myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); }
 
 
                 strReturn = ("upload/" + fileName);
@@ -308,10 +310,12 @@ namespace MiteTo.image
                 catch (Exception errImg)
                 {
                     clsJavaScript.Show("保存大图失败" + errImg.Message.Replace("\\", ""));
-                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                     return "no";
                 }
-                myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
+                finally
+                {
+                    myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
+                }
 
                 string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
@@ -396,8 +400,8 @@ namespace MiteTo.image
                         case ("image/bmp"): myThumbnail2.Save(smallPath, System.Drawing.Imaging.ImageFormat.Bmp); break;
                     }
                 }
-                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); return "no"; }
-                myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose();
+                catch (Exception errImg) { clsJavaScript.Show("保存缩略图失败" + errImg.Message.Replace("\\", "")); return "no"; }
+                finally { myGraphic2.Dispose(); myThumbnail2.Dispose(); bitMap2.Dispose(); }
 
 
                 strReturn = ("upload/" + fileName);
