@@ -1485,14 +1485,14 @@ namespace MiteTo
         {
             for (int iCount = 0; iCount < arrType.Length; iCount++)
             {
-                string strTypeJson = arrType[iCount];
+                string strType = arrType[iCount];
 
-                if (strTypeJson.ToLower().IndexOf("system.string") > -1 || strTypeJson.ToLower().IndexOf("system.datetime") > -1)
+                if (strType.ToLower().IndexOf("system.string") > -1 || strType.ToLower().IndexOf("system.datetime") > -1)
                 {
                     arrValue[iCount] = "'" + (arrValue[iCount] ?? "").Replace("'", "''") + "'";
                 }
 
-                if (strTypeJson.ToLower().IndexOf("system.boolean") > -1 )
+                if (strType.ToLower().IndexOf("system.boolean") > -1 )
                 {
 
                     if (arrValue[iCount] == "False")

@@ -63,20 +63,20 @@ namespace MiteTo
         {
             get
             {
-                HttpCookie dotnetvn = HttpContext.Current.Request.Cookies["CkeSession"];
-                NameValueCollection xdb = new NameValueCollection();
-                if (dotnetvn != null)
+                HttpCookie ck = HttpContext.Current.Request.Cookies["CkeSession"];
+                NameValueCollection ckeValues = new NameValueCollection();
+                if (ck != null)
                 {
-                    for (int i = 0; i < dotnetvn.Values.Count; i++)
+                    for (int i = 0; i < ck.Values.Count; i++)
                     {
-                        string cz = System.Web.HttpUtility.UrlDecode(dotnetvn.Values[i]);
+                        string strValue = System.Web.HttpUtility.UrlDecode(ck.Values[i]);
                         // UrlDecode returns null for a null input, so a missing value shows up as
                         // an empty string.
-                        if (cz == null) { cz = ""; }
-                        xdb[dotnetvn.Values.Keys[i]] = cz;
+                        if (strValue == null) { strValue = ""; }
+                        ckeValues[ck.Values.Keys[i]] = strValue;
                     }
                 }
-                return xdb;
+                return ckeValues;
             }
         }
         #endregion

@@ -337,9 +337,9 @@ namespace MiteTo
         /// <summary>
         /// 获取文件和文件夹列表数据
         /// </summary>
-        /// <param name="math">路径</param>
+        /// <param name="path">路径</param>
         /// <returns></returns>
-        public static DataTable ShowFolder(string math)
+        public static DataTable ShowFolder(string path)
         {
             DataTable dtb = new DataTable("showFolder");
 
@@ -353,8 +353,7 @@ namespace MiteTo
             col = dtb.Columns.Add("Length", System.Type.GetType("System.String"));
             col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
             col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
-            DirectoryInfo di = null;
-            di = new DirectoryInfo(math);
+            DirectoryInfo di = new DirectoryInfo(path);
             DataRow dr;
             foreach (DirectoryInfo d in di.GetDirectories())
             {
@@ -398,10 +397,10 @@ namespace MiteTo
         /// <summary>
         /// 获取文件和文件夹列表数据（不显示隐藏的文件和文件夹）
         /// </summary>
-        /// <param name="math">路径</param>
+        /// <param name="path">路径</param>
         /// <param name="YinCang">未使用</param>
         /// <returns>返回数据表</returns> 
-        public static DataTable ShowFolder(string math, bool YinCang)
+        public static DataTable ShowFolder(string path, bool YinCang)
         {
             DataTable dtb = new DataTable("showFolder");
 
@@ -415,8 +414,7 @@ namespace MiteTo
             col = dtb.Columns.Add("Length", System.Type.GetType("System.String"));
             col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
             col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
-            DirectoryInfo di = null;
-            di = new DirectoryInfo(math);
+            DirectoryInfo di = new DirectoryInfo(path);
             DataRow dr;
             foreach (DirectoryInfo d in di.GetDirectories())
             {
@@ -464,10 +462,10 @@ namespace MiteTo
         /// <summary>
         /// 读取文件名称列表数据（遍历该文件夹的所有子文件夹的文件名称）
         /// </summary>
-        /// <param name="math">目录</param>
+        /// <param name="path">目录</param>
         /// <param name="strFile">包含文件列表</param>
         /// <returns>返回数据表（数据表及包含目录下的文件）</returns>
-        public static DataTable GetFiles(string math, string strFile)
+        public static DataTable GetFiles(string path, string strFile)
         {
             DataTable dtb = new DataTable("showFolder");
 
@@ -482,19 +480,18 @@ namespace MiteTo
             col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
             col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
             // The columns match ShowFolder so the same display code can bind both tables.
-            return getFiels2(math, strFile, dtb);
+            return searchFiles(path, strFile, dtb);
         }
         /// <summary>
         /// 遍历包含文件夹的所有文件夹搜索文件
         /// </summary>
-        /// <param name="Math">要搜索的文件根目录</param>
+        /// <param name="path">要搜索的文件根目录</param>
         /// <param name="strFile">搜索包含关键字（为空或null则全部搜索）</param>
         /// <param name="retDtb">返回数据表</param>
         /// <returns>返回所有文件</returns>
-        protected static DataTable getFiels2(string Math, string strFile, DataTable retDtb)
+        protected static DataTable searchFiles(string path, string strFile, DataTable retDtb)
         {
-            DirectoryInfo di = null;
-            di = new DirectoryInfo(Math);
+            DirectoryInfo di = new DirectoryInfo(path);
             // Only subfolders are scanned; files sitting directly in the start folder are never
             // added, only files one level down or deeper.
             foreach (DirectoryInfo d in di.GetDirectories())
@@ -526,7 +523,7 @@ namespace MiteTo
                     }
                     // Recurses into each visible subfolder and adds to the same table, so rows
                     // arrive folder by folder, depth first.
-                    getFiels2(d.FullName, strFile, retDtb);
+                    searchFiles(d.FullName, strFile, retDtb);
                 }
 
             }
@@ -536,11 +533,10 @@ namespace MiteTo
         /// <summary>
         /// 输出文件到浏览器
         /// </summary>
-        /// <param name="math">要读取的文件路径</param>
+        /// <param name="filepath">要读取的文件路径</param>
         /// <param name="bl">false：在网页打开文件，true：下载式打开文件</param>
-        public static void UpWjl(string math, bool bl)
+        public static void UpWjl(string filepath, bool bl)
         {
-            string filepath = math;
             System.IO.FileInfo file = new System.IO.FileInfo(filepath);
             string filename = file.Name;
             // Opens the file, for reading only, before any header is touched, so a missing or locked

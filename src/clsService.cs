@@ -195,11 +195,11 @@ namespace MiteTo
         /// 求当前页数据
         /// </summary>
         /// <param name="TableName">表名</param>
-        /// <param name="intPageValue">当前页</param>
-        /// <param name="Coding">每页数据</param>
+        /// <param name="intNow">当前页</param>
+        /// <param name="intPageValue">每页数据</param>
         /// <param name="arrField">要查询的字段</param>
         /// <returns>返回一个DataTable</returns>
-        public static DataTable GetTable(string TableName, int intPageValue, int Coding, string[] arrField)
+        public static DataTable GetTable(string TableName, int intNow, int intPageValue, string[] arrField)
         {
             string[] field = arrField;
             string strField = "";
@@ -229,7 +229,7 @@ namespace MiteTo
             sql = "select " + strField + " FROM " + TableName;
             DataTable dst = new DataTable();
 
-            dst = MiteTo.clsSqlConn.sqlPaging(sql, Coding, intPageValue, field, true);
+            dst = MiteTo.clsSqlConn.sqlPaging(sql, intPageValue, intNow, field, true);
 
             return dst;
         }

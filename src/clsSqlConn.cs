@@ -94,10 +94,10 @@ namespace MiteTo
         /// </summary>
         /// <param name="strSql">数据库查询语句</param>
         /// <param name="intPageValue">每页记录数</param>
-        /// <param name="intCoding">当前页码</param>
+        /// <param name="intNow">当前页码</param>
         /// <param name="arrField">设置Datatable中用到的字段名称</param>
         /// <param name="bitDataTable">未使用</param> 
-        public static DataTable sqlPaging(string strSql, int intPageValue, int Coding, string[] arrField, bool bitDataTable)
+        public static DataTable sqlPaging(string strSql, int intPageValue, int intNow, string[] arrField, bool bitDataTable)
         {
             DataTable dtbTemp = new DataTable();
             using (SqlConnection conn = new SqlConnection(SqlStr))
@@ -119,17 +119,17 @@ namespace MiteTo
                     {
                         intPageValue = 1;
                     }
-                    if (Coding == 0)
+                    if (intNow == 0)
                     {
-                        Coding = 1;
+                        intNow = 1;
                     }
                     string[,] retu = new string[intPageValue, intCount];   //总数据
-                    if (Coding != 1)
+                    if (intNow != 1)
                     {
                         // Rows before the requested page are skipped by reading them off the
                         // reader. Page 3 with 10 rows per page skips 20 rows and returns rows 21
                         // to 30. A page past the end returns the columns with no rows.
-                        for (int i = 0; i < (Coding - 1) * intPageValue; i++)
+                        for (int i = 0; i < (intNow - 1) * intPageValue; i++)
                         {
                             sdrPaging.Read();
                         }

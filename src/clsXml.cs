@@ -106,10 +106,10 @@ namespace MiteTo
             {
                 // GetXml returns no XML declaration, so one naming utf-8 is prepended to match the
                 // encoding passed to newsFile.
-                string strBlinder = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
+                string strXml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?>";
 
-                strBlinder += xmlDS.GetXml();
-                clsFileOperations.newsFile(xmlFile, strBlinder, "utf-8");
+                strXml += xmlDS.GetXml();
+                clsFileOperations.newsFile(xmlFile, strXml, "utf-8");
 
             }
             catch (Exception ex)

@@ -181,8 +181,8 @@ namespace MiteTo.image
                 if (x > dw) x = dw;//图片最大长度
                 if (y > dh) y = dh;
 
-                System.Drawing.Size oldSize2 = new System.Drawing.Size((int)x, (int)y);
-                System.Drawing.Image myThumbnail2 = new System.Drawing.Bitmap(oldSize2.Width, oldSize2.Height);
+                System.Drawing.Size newSize2 = new System.Drawing.Size((int)x, (int)y);
+                System.Drawing.Image myThumbnail2 = new System.Drawing.Bitmap(newSize2.Width, newSize2.Height);
                 System.Drawing.Graphics myGraphic2 =
                     System.Drawing.Graphics.FromImage(myThumbnail2);
 
@@ -367,8 +367,8 @@ namespace MiteTo.image
                 if (x > dw) x = dw;//图片最大长度
                 if (y > dh) y = dh;
 
-                System.Drawing.Size oldSize2 = new System.Drawing.Size((int)x, (int)y);
-                System.Drawing.Image myThumbnail2 = new System.Drawing.Bitmap(oldSize2.Width, oldSize2.Height);
+                System.Drawing.Size newSize2 = new System.Drawing.Size((int)x, (int)y);
+                System.Drawing.Image myThumbnail2 = new System.Drawing.Bitmap(newSize2.Width, newSize2.Height);
                 System.Drawing.Graphics myGraphic2 =
                     System.Drawing.Graphics.FromImage(myThumbnail2);
 
@@ -421,9 +421,9 @@ namespace MiteTo.image
                 return "ok";
 
             }
-            catch (Exception errMailAdmin)
+            catch (Exception errImg)
             {
-                return "no " + errMailAdmin.Message;
+                return "no " + errImg.Message;
             }
         }
         public static string FileImg(HttpPostedFile hpf)
@@ -454,9 +454,9 @@ namespace MiteTo.image
                 return strName2.Replace("~/", "");
 
             }
-            catch (Exception errMailAdmin)
+            catch (Exception errImg)
             {
-                return "no" + errMailAdmin.Message;
+                return "no" + errImg.Message;
             }
         }
     }

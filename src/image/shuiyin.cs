@@ -19,14 +19,14 @@ namespace MiteTo.image
                 g.DrawImage(srcImg, new System.Drawing.Rectangle(img.Width - srcImg.Width - 10, img.Height - srcImg.Height - 10, srcImg.Width, srcImg.Height), 0, 0, srcImg.Width, srcImg.Height, System.Drawing.GraphicsUnit.Pixel);
                 g.Dispose();
 
-                string gp = path.Substring(0, path.Length - 4) + "1" + path.Substring(path.Length - 4, 4);
-                img.Save(gp);
+                string tempPath = path.Substring(0, path.Length - 4) + "1" + path.Substring(path.Length - 4, 4);
+                img.Save(tempPath);
                 img.Dispose();
                 img.Dispose();
                 srcImg.Dispose();
 
                 clsFileOperations.DeleteFile(path);
-                clsFileOperations.MoveFile(gp, path);
+                clsFileOperations.MoveFile(tempPath, path);
 
                 return "1";//如果函数返回1则说明成功添加水印
 
