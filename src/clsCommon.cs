@@ -199,10 +199,6 @@ namespace MiteTo
 
 
 
-                string strClass;
-
-                strClass = "";
-
                 //如果当前页是第一页
                 if (intNow == 1)
                 {
@@ -687,7 +683,7 @@ namespace MiteTo
 
                         intCount = Convert.ToInt32(strCount);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         strCount = "0";
                     }
@@ -1248,9 +1244,7 @@ namespace MiteTo
         public static string DayInWeek(string strDate)
         {
             string strWeek;
-            int intWeek;
             strWeek = "";
-            intWeek = 0;
 
             DateTime dtTmp=Convert.ToDateTime(strDate);
 
@@ -1291,9 +1285,7 @@ namespace MiteTo
         /// <returns></returns>
         public static int DayInWeek(string strDate,bool blInt)
         {
-            string strWeek;
             int intWeek;
-            strWeek = "";
             intWeek = 0;
 
             DateTime dtTmp = Convert.ToDateTime(strDate);
@@ -1430,7 +1422,7 @@ namespace MiteTo
                 }
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (mmMessage != null) mmMessage.Dispose();//closes the attachment too
                 return false;

@@ -20,19 +20,16 @@ namespace MiteTo
         /// </summary>
         public static string WriteFileMethod(string[] rep_h, string[] rep_b, string mappath_y, string mappath_x, string wenjian)
         {
-            string actualname = mappath_x;
             // The template is read and the result written in GB2312, so text outside that
             // character set does not survive the round trip.
             System.Text.Encoding code = System.Text.Encoding.GetEncoding("gb2312");
-            //原文件
-            string a = mappath_y;
             System.IO.StreamReader sr = null;
             System.IO.StreamWriter w = null;
             string str = "";
             //读取原文件内容
             try
             {
-                sr = new System.IO.StreamReader(a, code);
+                sr = new System.IO.StreamReader(mappath_y, code);
                 str = sr.ReadToEnd();
             }
             catch (Exception ex)
@@ -44,7 +41,6 @@ namespace MiteTo
                 }
                 return ex.Message;
             }
-            string tofilename = wenjian;
 
             //替换内容
             for (int i = 0; i < rep_b.Length; i++)
@@ -56,14 +52,14 @@ namespace MiteTo
             {
                 // The folder and file name are joined as plain strings, so mappath_x must end with
                 // a path separator; the file is overwritten, not appended to.
-                w = new System.IO.StreamWriter(actualname + tofilename, false, code);
+                w = new System.IO.StreamWriter(mappath_x + wenjian, false, code);
                 w.Write(str);
                 w.Flush();
                 w.Dispose();
                 w.Close();
                 sr.Dispose();
                 sr.Close();
-                return tofilename;
+                return wenjian;
             }
             catch (Exception ex)
             {
@@ -124,12 +120,11 @@ namespace MiteTo
             // strCode is any name Encoding.GetEncoding accepts; an unknown name throws here,
             // outside the try.
             System.Text.Encoding code = System.Text.Encoding.GetEncoding(strCode);
-            string a = Foldername;
             System.IO.StreamWriter w = null;
             try
             {
                 // An existing file is overwritten, a missing one is created.
-                w = new System.IO.StreamWriter(a, false, code);
+                w = new System.IO.StreamWriter(Foldername, false, code);
                 w.Write(content);
                 w.Flush();
                 w.Close();
@@ -176,11 +171,10 @@ namespace MiteTo
         {
 
             System.Text.Encoding code = System.Text.Encoding.GetEncoding(strCode);
-            string a = Filename;
             System.IO.StreamReader sr = null;
             try
             {
-                sr = new System.IO.StreamReader(a, code);
+                sr = new System.IO.StreamReader(Filename, code);
                 string ret = sr.ReadToEnd();
                 sr.Close();
                 return ret;
@@ -198,13 +192,11 @@ namespace MiteTo
         /// <returns>ok:成功，ex.Message：错误信息</returns>
         public static string DeleteFile(string Filename)
         {
-            string a = Filename;
-            System.IO.StreamReader sr = null;
-            if (System.IO.File.Exists(a))
+            if (System.IO.File.Exists(Filename))
             {
                 try
                 {
-                    System.IO.File.Delete(a);
+                    System.IO.File.Delete(Filename);
                     return "ok";
                 }
                 catch (Exception ex)
@@ -225,23 +217,21 @@ namespace MiteTo
         /// <returns>ok:成功，ex.Message：错误信息</returns>
         public static string CopyFile(string FileName, string TargetName)
         {
-            string SouceFile = FileName;
-            string TargetFile = TargetName;
             bool isrewrite = true;
-            if (!System.IO.File.Exists(SouceFile))
+            if (!System.IO.File.Exists(FileName))
             {
-                return "文件夹" + SouceFile + "不存在!";
+                return "文件夹" + FileName + "不存在!";
             }
             // An existing target ends the method before copying, so the overwrite flag passed to
             // File.Copy only comes into play if the target appears between this check and the
             // copy.
-            if (System.IO.File.Exists(TargetFile))
+            if (System.IO.File.Exists(TargetName))
             {
-                return "文件夹" + TargetFile + "已存在!";
+                return "文件夹" + TargetName + "已存在!";
             }
             try
             {
-                System.IO.File.Copy(SouceFile, TargetFile, isrewrite);
+                System.IO.File.Copy(FileName, TargetName, isrewrite);
                 return "ok";
             }
             catch (Exception ex)
@@ -256,13 +246,11 @@ namespace MiteTo
         /// <returns>ok:成功，ex.Message：错误信息</returns>
         public static string newFolder(string Filename)
         {
-            string a = Filename;
-            System.IO.StreamReader sr = null;
-            if (!System.IO.Directory.Exists(a))
+            if (!System.IO.Directory.Exists(Filename))
             {
                 try
                 {
-                    System.IO.Directory.CreateDirectory(a);
+                    System.IO.Directory.CreateDirectory(Filename);
                     return "ok";
                 }
                 catch (Exception ex)
@@ -282,14 +270,12 @@ namespace MiteTo
         /// <returns>ok:成功，ex.Message：错误信息</returns>
         public static string DeleteFolder(string Filename)
         {
-            string a = Filename;
-            System.IO.StreamReader sr = null;
-            if (System.IO.Directory.Exists(a))
+            if (System.IO.Directory.Exists(Filename))
             {
                 try
                 {
                     // Deletes the folder with all files and subfolders in it.
-                    System.IO.Directory.Delete(a, true);
+                    System.IO.Directory.Delete(Filename, true);
                     return "ok";
                 }
                 catch (Exception ex)
@@ -312,20 +298,18 @@ namespace MiteTo
         /// <returns>ok:成功，ex.Message：错误信息</returns>
         public static string CopyFolder(string FileName, string TargetName)
         {
-            string SouceFile = FileName;
-            string TargetFile = TargetName;
-            if (!System.IO.Directory.Exists(SouceFile))
+            if (!System.IO.Directory.Exists(FileName))
             {
-                return "文件夹" + SouceFile + "不存在!";
+                return "文件夹" + FileName + "不存在!";
             }
             // An existing target is refused here, before Directory.Move is tried.
-            if (System.IO.Directory.Exists(TargetFile))
+            if (System.IO.Directory.Exists(TargetName))
             {
-                return "文件夹" + TargetFile + "已存在!";
+                return "文件夹" + TargetName + "已存在!";
             }
             try
             {
-                System.IO.Directory.Move(SouceFile, TargetFile);
+                System.IO.Directory.Move(FileName, TargetName);
                 return "ok";
             }
             catch (Exception ex)
@@ -343,16 +327,15 @@ namespace MiteTo
         {
             DataTable dtb = new DataTable("showFolder");
 
-            DataColumn col = new DataColumn();
-            col = dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Length", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Length", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("sort", System.Type.GetType("System.String"));
             DirectoryInfo di = new DirectoryInfo(path);
             DataRow dr;
             foreach (DirectoryInfo d in di.GetDirectories())
@@ -404,16 +387,15 @@ namespace MiteTo
         {
             DataTable dtb = new DataTable("showFolder");
 
-            DataColumn col = new DataColumn();
-            col = dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Length", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Length", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("sort", System.Type.GetType("System.String"));
             DirectoryInfo di = new DirectoryInfo(path);
             DataRow dr;
             foreach (DirectoryInfo d in di.GetDirectories())
@@ -469,16 +451,15 @@ namespace MiteTo
         {
             DataTable dtb = new DataTable("showFolder");
 
-            DataColumn col = new DataColumn();
-            col = dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("Length", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
-            col = dtb.Columns.Add("sort", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("ParentName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("CreationTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastWriteTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("LastAccessTime", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Extension", System.Type.GetType("System.String"));
+            dtb.Columns.Add("Length", System.Type.GetType("System.String"));
+            dtb.Columns.Add("FileFullName", System.Type.GetType("System.String"));
+            dtb.Columns.Add("sort", System.Type.GetType("System.String"));
             // The columns match ShowFolder so the same display code can bind both tables.
             return searchFiles(path, strFile, dtb);
         }
@@ -1214,7 +1195,7 @@ namespace MiteTo
             // bytes.
             try
             {
-                int x = fs.Read(filebj, 0, Convert.ToInt32(filelength));
+                fs.Read(filebj, 0, Convert.ToInt32(filelength));
                 clsJavaScript.page.Response.BinaryWrite(filebj);
                 clsJavaScript.page.Response.Flush();
             }

@@ -109,10 +109,9 @@ namespace MiteTo
                     SqlDataReader sdrPaging = scmPaging.ExecuteReader();
                     int intCount = arrField.Length; //字段数
                     dtbTemp = new DataTable("sqlPaging");
-                    DataColumn drcAdd = new DataColumn();
                     for (int i = 0; i < intCount; i++)
                     {
-                        drcAdd = dtbTemp.Columns.Add(arrField[i], Type.GetType("System.String"));
+                        dtbTemp.Columns.Add(arrField[i], Type.GetType("System.String"));
                     }
                     // A page size or page number of zero is treated as 1.
                     if (intPageValue == 0)
@@ -259,10 +258,9 @@ namespace MiteTo
             using (SqlConnection connection = new SqlConnection(SqlStr))
             {
                 connection.Open();
-                SqlDataReader returnReader;
                 SqlCommand command = BuildQueryCommand(connection, storedProcName, parameters);
                 command.CommandType = CommandType.StoredProcedure;
-                returnReader = command.ExecuteReader(CommandBehavior.CloseConnection);
+                command.ExecuteReader(CommandBehavior.CloseConnection);
             }
         }
 

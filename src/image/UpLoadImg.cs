@@ -31,8 +31,6 @@ namespace MiteTo.image
             }
             else
             {
-                Random rnd = new Random();//随机数
-                int intRand = rnd.Next(0, 9999);
                 string strFileNm = "";
 
                 clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString()));
@@ -47,7 +45,6 @@ namespace MiteTo.image
 
 
 
-                string strOldFilePath = hpf.FileName;//客户端文件路径
                 string bigPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileExt;//大图路径
                 System.Drawing.Image bitMap = System.Drawing.Image.FromStream(hpf.InputStream, true);
                 int maxWidth = 360;
@@ -95,7 +92,6 @@ namespace MiteTo.image
                     newWidth = (bitMap.Width) * maxHight / bitMap.Height;
                 }
 
-                System.Drawing.Size oldSize = new System.Drawing.Size(bitMap.Width, bitMap.Height);
                 System.Drawing.Image myThumbnail = new System.Drawing.Bitmap(newWidth, newHight);
                 System.Drawing.Graphics myGraphic = System.Drawing.Graphics.FromImage(myThumbnail);
                 //高品质插值          
@@ -131,7 +127,6 @@ namespace MiteTo.image
                     myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                 }
 
-                string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
                 hpf.InputStream.Position = 0;//the first decode read the stream to its end
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
@@ -242,8 +237,6 @@ namespace MiteTo.image
             }
             else
             {
-                Random rnd = new Random();//随机数
-                int intRand = rnd.Next(0, 9999);
                 string strFileNm = "";
 
                 clsFileOperations.newFolder(clsJavaScript.page.Server.MapPath("~/upload/" + DateTime.Now.Year.ToString()));
@@ -258,7 +251,6 @@ namespace MiteTo.image
 
 
 
-                string strOldFilePath = hpf.FileName;//客户端文件路径
                 string bigPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileExt;//大图路径
                 System.Drawing.Image bitMap = System.Drawing.Image.FromStream(hpf.InputStream, true);
                 int maxWidth = 360;
@@ -285,7 +277,6 @@ namespace MiteTo.image
                     newWidth = (bitMap.Width) * maxHight / bitMap.Height;
                 }
 
-                System.Drawing.Size oldSize = new System.Drawing.Size(bitMap.Width, bitMap.Height);
                 System.Drawing.Image myThumbnail = new System.Drawing.Bitmap(newWidth, newHight);
                 System.Drawing.Graphics myGraphic = System.Drawing.Graphics.FromImage(myThumbnail);
                 //高品质插值          
@@ -317,7 +308,6 @@ namespace MiteTo.image
                     myGraphic.Dispose(); myThumbnail.Dispose(); bitMap.Dispose();
                 }
 
-                string strOldFileName = hpf.FileName;
                 string smallPath = clsJavaScript.page.Server.MapPath("~/upload/") + fileName;
                 hpf.InputStream.Position = 0;//the first decode read the stream to its end
                 System.Drawing.Image bitMap2 = System.Drawing.Image.FromStream(hpf.InputStream, true);
@@ -412,11 +402,9 @@ namespace MiteTo.image
         public static string FileImg(string strFileName, HttpPostedFile hpf)
         {
 
-            int intFileType = 0;
-            HttpPostedFile strl = hpf;
             try
             {
-                strl.SaveAs(strFileName);
+                hpf.SaveAs(strFileName);
 
                 return "ok";
 
@@ -429,9 +417,7 @@ namespace MiteTo.image
         public static string FileImg(HttpPostedFile hpf)
         {
 
-            int intFileType = 0;
-            HttpPostedFile strl = hpf;
-            string[] strName = strl.FileName.Split('\\');
+            string[] strName = hpf.FileName.Split('\\');
             string strName2 = strName[strName.Length - 1].Replace(".", "/");
             
             string strFileName = DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + DateTime.Now.ToString("ddHHssffff");
@@ -449,7 +435,7 @@ namespace MiteTo.image
             }
             try
             {
-                strl.SaveAs(clsJavaScript.page.Server.MapPath(strName2));
+                hpf.SaveAs(clsJavaScript.page.Server.MapPath(strName2));
 
                 return strName2.Replace("~/", "");
 

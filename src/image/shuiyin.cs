@@ -22,7 +22,6 @@ namespace MiteTo.image
                 string tempPath = path.Substring(0, path.Length - 4) + "1" + path.Substring(path.Length - 4, 4);
                 img.Save(tempPath);
                 img.Dispose();
-                img.Dispose();
                 srcImg.Dispose();
 
                 clsFileOperations.DeleteFile(path);
