@@ -341,9 +341,10 @@ namespace MiteTo
             strReturn = strContent;
             // "<a" followed by white space or '>' opens a link, which is removed from '<' through
             // the next '>'; other tags such as <abbr> or <area> stay.
-            while (Regex.IsMatch(strContent, "<a[\\s>]", RegexOptions.IgnoreCase))
+            Match mLink;
+            while ((mLink = Regex.Match(strContent, "<a[\\s>]", RegexOptions.IgnoreCase)).Success)
             {
-                int intIndex = Regex.Match(strContent, "<a[\\s>]", RegexOptions.IgnoreCase).Index;
+                int intIndex = mLink.Index;
                 int count = strContent.ToLower().IndexOf(">", intIndex);
                 if (count > 1)
                 {
